@@ -342,7 +342,10 @@ namespace De.Torderel.DALTEVO.Framework.XLS
                 range = myWS.UsedRange;
                 // The whole used range is fetched in a single request, and the cast expects a
                 // two-dimensional object array.
-                object[,] values = range.Value[Excel.XlRangeValueDataType.xlRangeValueDefault] as object[,];
+                object value = range.Value[Excel.XlRangeValueDataType.xlRangeValueDefault];
+                // A one-cell used range (also that of an empty sheet) gives that cell's value, not an array.
+                object[,] values = value as object[,] ?? (object[,])Array.CreateInstance(typeof(object), new[] { 1, 1 }, new[] { 1, 1 });
+                if (!(value is object[,])) values[1, 1] = value;
                 // The result has the same shape as the fetched values, e.g. a used range of C2:E4
                 // gives a 3-by-3 array.
                 strCells = new string[values.GetLength(0), values.GetLength(1)];

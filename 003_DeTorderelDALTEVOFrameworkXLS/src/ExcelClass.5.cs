@@ -322,9 +322,9 @@ namespace De.Torderel.DALTEVO.Framework.XLS
                 myWS.Activate();
                 // The cell in row 1 only serves to learn the column number; the row bounds come
                 // from the parameters.
-                myRange = myWS[strColStart + "1", strColStart + "1"];
+                myRange = myWS.Range[strColStart + "1", strColStart + "1"];
                 int iColStart = myRange.Column;
-                myRange = myWS[strColEnd + "1", strColEnd + "1"];
+                myRange = myWS.Range[strColEnd + "1", strColEnd + "1"];
                 int iColEnd = myRange.Column;
                 if (_excelCulture != null && _excelCulture.NumberFormat.CurrencyDecimalSeparator == ".")
                 {
@@ -381,9 +381,9 @@ namespace De.Torderel.DALTEVO.Framework.XLS
             try
             {
                 myWS.Activate();
-                myRange = myWS[strColStart + "1", strColStart + "1"];
+                myRange = myWS.Range[strColStart + "1", strColStart + "1"];
                 int iColStart = myRange.Column;
-                myRange = myWS[strColEnd + "1", strColEnd + "1"];
+                myRange = myWS.Range[strColEnd + "1", strColEnd + "1"];
                 int iColEnd = myRange.Column;
                 if (_excelCulture != null && _excelCulture.NumberFormat.CurrencyDecimalSeparator == ".")
                 {
@@ -429,9 +429,9 @@ namespace De.Torderel.DALTEVO.Framework.XLS
             try
             {
                 myWS.Activate();
-                myRange = myWS[strColStart + "1", strColStart + "1"];
+                myRange = myWS.Range[strColStart + "1", strColStart + "1"];
                 int iColStart = myRange.Column;
-                myRange = myWS[strColEnd + "1", strColEnd + "1"];
+                myRange = myWS.Range[strColEnd + "1", strColEnd + "1"];
                 int iColEnd = myRange.Column;
                 myResult = FormatUserDefined(myWS, iRowStart, iRowEnd, iColStart, iColEnd, "###0");
                 if (!myResult.OpSucceeded)
@@ -469,9 +469,9 @@ namespace De.Torderel.DALTEVO.Framework.XLS
             try
             {
                 myWS.Activate();
-                myRange = myWS[strColStart + "1", strColStart + "1"];
+                myRange = myWS.Range[strColStart + "1", strColStart + "1"];
                 int iColStart = myRange.Column;
-                myRange = myWS[strColEnd + "1", strColEnd + "1"];
+                myRange = myWS.Range[strColEnd + "1", strColEnd + "1"];
                 int iColEnd = myRange.Column;
                 myResult = FormatUserDefined(myWS, iRowStart, iRowEnd, iColStart, iColEnd, "@");
                 if (!myResult.OpSucceeded)
@@ -522,9 +522,9 @@ namespace De.Torderel.DALTEVO.Framework.XLS
             try
             {
                 myWS.Activate();
-                myRange = myWS[strColStart + "1", strColStart + "1"];
+                myRange = myWS.Range[strColStart + "1", strColStart + "1"];
                 int iColStart = myRange.Column;
-                myRange = myWS[strColEnd + "1", strColEnd + "1"];
+                myRange = myWS.Range[strColEnd + "1", strColEnd + "1"];
                 int iColEnd = myRange.Column;
                 myResult = FormatDate(myWS, iRowStart, iRowEnd, iColStart, iColEnd, bGerman);
                 if (!myResult.OpSucceeded)
@@ -569,9 +569,9 @@ namespace De.Torderel.DALTEVO.Framework.XLS
             try
             {
                 myWS.Activate();
-                myRange = myWS[strColStart + "1", strColStart + "1"];
+                myRange = myWS.Range[strColStart + "1", strColStart + "1"];
                 int iColStart = myRange.Column;
-                myRange = myWS[strColEnd + "1", strColEnd + "1"];
+                myRange = myWS.Range[strColEnd + "1", strColEnd + "1"];
                 int iColEnd = myRange.Column;
                 myResult = FormatPercent(myWS, iRowStart, iRowEnd, iColStart, iColEnd);
                 if (!myResult.OpSucceeded)
@@ -636,9 +636,9 @@ namespace De.Torderel.DALTEVO.Framework.XLS
             try
             {
                 myWS.Activate();
-                myRange = myWS[strColStart + "1", strColStart + "1"];
+                myRange = myWS.Range[strColStart + "1", strColStart + "1"];
                 int iColStart = myRange.Column;
-                myRange = myWS[strColEnd + "1", strColEnd + "1"];
+                myRange = myWS.Range[strColEnd + "1", strColEnd + "1"];
                 int iColEnd = myRange.Column;
                 myResult = FormatUserDefined(myWS, iRowStart, iRowEnd, iColStart, iColEnd, strFormat);
                 if (!myResult.OpSucceeded)
@@ -674,8 +674,8 @@ namespace De.Torderel.DALTEVO.Framework.XLS
                 // The block is spanned from two corner cells, so Excel covers the same rectangle
                 // whichever corner is given first.
                 myRange = myWS.Range[myWS.Cells[iRowStart, iColStart], myWS.Cells[iRowEnd, iColEnd]];
-                // The integer assigned is the ARGB value produced by Color.ToArgb.
-                myRange.Interior.Color = clColor.ToArgb();
+                // The integer assigned is the OLE colour (0x00BBGGRR) that Excel expects.
+                myRange.Interior.Color = ColorTranslator.ToOle(clColor);
                 myResult.OpSucceeded = true;
             }
             catch (Exception ex)
@@ -704,9 +704,9 @@ namespace De.Torderel.DALTEVO.Framework.XLS
             try
             {
                 myWS.Activate();
-                myRange = myWS[strColStart + "1", strColStart + "1"];
+                myRange = myWS.Range[strColStart + "1", strColStart + "1"];
                 int iColStart = myRange.Column;
-                myRange = myWS[strColEnd + "1", strColEnd + "1"];
+                myRange = myWS.Range[strColEnd + "1", strColEnd + "1"];
                 int iColEnd = myRange.Column;
                 myResult = SetBackgroundColor(myWS, iRowStart, iRowEnd, iColStart, iColEnd, clColor);
                 if (!myResult.OpSucceeded)

@@ -84,6 +84,9 @@ namespace De.Torderel.DALTEVO.Framework.XLS
                                       int iRow,
                                       int iCol)
         {
+            // A typed table or row (derived type) binds here rather than to its own overload: hand it on.
+            if (myData is DataTable table) return this.InsertData(myWS, table, iRow, iCol);
+            if (myData is DataRow row) return this.InsertData(myWS, row, iRow, iCol);
             // Calls the typed InsertDataDirect with the converted text and the same row and column
             // numbers.
             return this.InsertDataDirect<string>(myWS, myData.ToString(), iRow, iCol);
@@ -123,6 +126,8 @@ namespace De.Torderel.DALTEVO.Framework.XLS
         /// </summary>
         public Result InsertData<T>(MSExcel.Worksheet myWS, T myData, int iRow, string strCol)
         {
+            if (myData is DataTable table) return this.InsertData(myWS, table, iRow, strCol);
+            if (myData is DataRow row) return this.InsertData(myWS, row, iRow, strCol);
             return this.InsertDataDirect<string>(myWS, myData.ToString(), iRow, strCol);
         }
         /// <summary>
@@ -523,7 +528,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
 
                 // Column 1 is used only to address the rows; EntireRow widens the span to full
                 // rows before the insert.
-                row = myWS.Range[myWS.Cells[iInsertRowStart, 1], myWS.Cells[iInsertRowStart + iRowCount, 1]].EntireRow;
+                row = myWS.Range[myWS.Cells[iInsertRowStart, 1], myWS.Cells[iInsertRowStart + iRowCount - 1, 1]].EntireRow;
                 row.Insert(MSExcel.XlInsertShiftDirection.xlShiftDown, false);
                 result.OpSucceeded = true;
             }
@@ -565,7 +570,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
 
                 // Row 1 is used only to address the columns; EntireColumn widens the span to full
                 // columns before the insert.
-                col = myWS.Range[myWS.Cells[1, iInsertColStart], myWS.Cells[1, iInsertColStart + iColCount]].EntireColumn;
+                col = myWS.Range[myWS.Cells[1, iInsertColStart], myWS.Cells[1, iInsertColStart + iColCount - 1]].EntireColumn;
                 col.Insert(MSExcel.XlInsertShiftDirection.xlShiftToRight, false);
                 result.OpSucceeded = true;
             }

@@ -36,9 +36,9 @@ namespace De.Torderel.DALTEVO.Framework.XLS
                 cell.Font.Size = iFontSize;
                 cell.Font.Bold = bBold;
                 cell.Font.Italic = bItalic;
-                // ToArgb packs the System.Drawing colour into a single int, which is what gets
-                // assigned to Font.Color.
-                cell.Font.Color = clColor.ToArgb();
+                // ToOle packs the System.Drawing colour into the OLE colour int that Font.Color
+                // expects.
+                cell.Font.Color = System.Drawing.ColorTranslator.ToOle(clColor);
                 oResult.OpSucceeded = true;
             }
             catch (Exception ex)
@@ -170,7 +170,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
                 cell = myWS.Range[myWS.Cells[iRowStart, iColStart], myWS.Cells[iRowEnd, iColEnd]];
                 // The colour is set through Borders[xlBorder], and that same border index is used
                 // again for line style and weight below.
-                cell.Borders[xlBorder].Color = clLineColor.ToArgb();
+                cell.Borders[xlBorder].Color = System.Drawing.ColorTranslator.ToOle(clLineColor);
                 // The range is rebuilt over the same corners before each border property, so all
                 // three settings land on the same block.
                 cell = myWS.Range[myWS.Cells[iRowStart, iColStart], myWS.Cells[iRowEnd, iColEnd]];
