@@ -14,9 +14,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security.Principal;
 using System.Threading;
-using Torderel.Framework.Security;
-using Torderel.Framework.Security.Authorization;
-using Torderel.Framework.Security.DataObjectLocking;
+using Datev.Framework.Security;
+using Datev.Framework.Security.Authorization;
+using Datev.Framework.Security.DataObjectLocking;
 
 namespace De.Torderel.DALTEVO.Framework.Utils
 {
