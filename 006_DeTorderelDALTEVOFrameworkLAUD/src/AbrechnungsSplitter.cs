@@ -17,7 +17,7 @@ namespace De.Torderel.DALTEVO.Framework.LAUD
         public AbrechnungsSplitter(string strSourceValue)
         {
             _iIndex = 0;
-            // Splitting on both characters turns a CRLF break into two entries; DataSourceFile
+            // Splitting on both characters turns a CRLF break into two entries; DataSource.ExtractBN
             // strips '\r' before this.
             _strAbrechnungen = strSourceValue.Split('\r', '\n');
             _pgAbrechnung = new Page(_strAbrechnungen, ref _iIndex);

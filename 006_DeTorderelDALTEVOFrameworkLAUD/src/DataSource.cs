@@ -121,6 +121,8 @@ namespace De.Torderel.DALTEVO.Framework.LAUD
             if (string.IsNullOrEmpty(strSourceValue))
             { return null; }
 
+            // Lines are split on '\r' and '\n' alike, so a CRLF break would count as two lines.
+            strSourceValue = strSourceValue.Replace("\r", string.Empty);
             _strSourceValue = strSourceValue;
 
             if ((this._strBnSchemaFile == null) || (this._strBnSchemaFile == string.Empty))
@@ -145,8 +147,7 @@ namespace De.Torderel.DALTEVO.Framework.LAUD
                     tmp = tmp.Substring(0, tmp.IndexOf("@A@") + 1);
                     additional = 3;
                 }
-                // Splitting on both characters counts a CRLF break as two entries; DataSourceFile
-                // strips '\r' beforehand, while the stream and database sources do not.
+                // Carriage returns were stripped above, so every line is one entry.
                 string[] lines = tmp.Split('\r', '\n');
 
                 if (lines != null && lines.Length <= (87 + additional))

@@ -1,7 +1,7 @@
 /*
  * Reads the reader from its current position to the end and passes the text to the shared parsing,
- * returning null when nothing is left. Carriage returns are kept here, and the reader is not
- * closed.
+ * returning null when nothing is left. Carriage returns are stripped by the shared parsing, and the
+ * reader is not closed.
  */
 using System.Globalization;
 using System.IO;

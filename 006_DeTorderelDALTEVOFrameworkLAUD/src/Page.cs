@@ -49,6 +49,8 @@ namespace De.Torderel.DALTEVO.Framework.LAUD
                         { _bIsSubsequent = pagenumber > 1; }
                     }
 
+                    // A marker on the last line ends the input: the index moves past it.
+                    if (iStartLine == strLines.Length - 1) { iStartLine++; }
                     for (int i = iStartLine + 1; i < strLines.Length; i++)
                     {
                         if (strLines[i].StartsWith("@A@"))

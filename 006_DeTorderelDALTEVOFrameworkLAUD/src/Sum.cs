@@ -37,7 +37,7 @@ namespace De.Torderel.DALTEVO.Framework.LAUD
             String sel = "[bnr]='" + Escape(bnr) + "' AND [mnr]='" + Escape(mnr) + "' AND [pnr]='" + Escape(pnr) + "' AND [abr-monat]='" + Escape(mnt) + "' AND [bn-kennz]='" + Escape(bnk) + "' AND ISNULL([nb-kennz], '')='" + Escape(nbk) + "'";
             foreach (DataRow dr in dt.Select(sel)) 
             {
-                sum = sum + Convert.ToDecimal(dr[fieldId]);
+                sum = sum + (dr.IsNull(fieldId) ? Decimal.Zero : Convert.ToDecimal(dr[fieldId]));
             }
             // No matching rows and rows adding up to zero both return null; any other total is
             // formatted German-style, so 1234.5 becomes 1.234,50.
