@@ -14,7 +14,7 @@ using System.IO;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Linq.Expressions;
-using Torderel.CC.Interfaces;
+using Datev.CC.Interfaces;
 using De.Torderel.DALTEVO.Framework.Utils;
 using System.Reflection;
 #endregion
@@ -102,7 +102,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
         /// </summary>
         /// <param name="ccFolder"></param>
         /// <returns></returns>
-        private Dictionary<string, string> GetCustomProperties(ICCFolder ccFolder)
+        internal Dictionary<string, string> GetCustomProperties(ICCFolder ccFolder)
         {
             try
             {
@@ -123,7 +123,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
             return null;
         }
 
-        private void SetCustomProperties(ICCFolder ccFolder, object props)
+        internal void SetCustomProperties(ICCFolder ccFolder, object props)
         {
             try
             {

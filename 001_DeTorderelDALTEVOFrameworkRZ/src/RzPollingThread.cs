@@ -5,7 +5,7 @@
  * stand, so whatever is assigned when a poll runs is what the manager uses.
  */
 using System.Linq;
-using Torderel.CC.Interfaces;
+using Datev.CC.Interfaces;
 using De.Torderel.DALTEVO.Framework.Utils;
 using De.Torderel.DALTEVO.Framework.RZ;
 
