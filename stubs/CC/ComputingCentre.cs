@@ -11,7 +11,8 @@
  *
  * A DALM command is "VNR=…␣NBW=J|N␣MON=MMYYYY-MMYYYY␣KZF=<kzf>POS=…LNG=…FOR=N|C|TNB=…␣…␣<filter>"
  * (␣ = U+00A0). The answer holds, for the order's consultant and clients Client..ClientBis, one
- * record per booking of the months asked for, only of months the pair has billed (billing status),
+ * record per booking of the months asked for (u_lod_abr_buchungen with u_lod_psd_mitarbeiter and
+ * u_lod_mpd_adr_daten), only of months up to the pair's billing status (u_lod_mv_mandant_verwaltung),
  * recalculation bookings only with NBW=J:
  *   header  DALM␣<VNR>␣BNR=<bnr>␣MNR=<mnr>␣MON=…␣NBW=…␣<yyyyMMdd>␣<HHmmss>␣ANZ=<records>␣
  *           (the date and time entries only for VNR=0400: 9 entries, else 7)
@@ -19,8 +20,9 @@
  * in ISO-8859-1. Numbers (FOR=N) go as integer digits with the kzf's implied decimals, texts
  * trimmed. The kzfs it answers (Kzfs below):
  *   SBPNR personnel number, SBLA wage type, SBBETR amount (2 decimals), SBGESCHL gender (0 male,
- *   1 female), SBVORN first name, SBNAME surname, SBUNAME company name, SBUSTR/SBUPLZ/SBUORT
- *   company street/postcode/town, SBPSTR/SBPPLZ/SBPORT private street/postcode/town, SBEMAIL e-mail.
+ *   1 female), SBVORN first name, SBNAME surname, SBUNAME company name (short, else long),
+ *   SBUSTR/SBUPLZ/SBUORT company street/postcode/town, SBPSTR/SBPPLZ/SBPORT private
+ *   street/postcode/town, SBEMAIL e-mail.
  * An unknown kzf is answered empty.
  */
 using System;
@@ -51,20 +53,20 @@ namespace Datev.CC.Interfaces
         /// </summary>
         private static readonly Dictionary<string, Tuple<string, int>> Kzfs = new Dictionary<string, Tuple<string, int>>
         {
-            { "SBPNR", Tuple.Create("b.pnr", 0) },
-            { "SBLA", Tuple.Create("b.lohnart", 0) },
-            { "SBBETR", Tuple.Create("b.betrag", 2) },
-            { "SBGESCHL", Tuple.Create("m.geschlecht", 0) },
-            { "SBVORN", Tuple.Create("m.vorname", 0) },
-            { "SBNAME", Tuple.Create("m.familienname", 0) },
-            { "SBUNAME", Tuple.Create("a.name_unternehmen_lang#mad", 0) },
-            { "SBUSTR", Tuple.Create("a.strasse", 0) },
-            { "SBUPLZ", Tuple.Create("a.plz", 0) },
-            { "SBUORT", Tuple.Create("a.ort", 0) },
-            { "SBPSTR", Tuple.Create("m.strasse", 0) },
-            { "SBPPLZ", Tuple.Create("m.plz", 0) },
-            { "SBPORT", Tuple.Create("m.ort", 0) },
-            { "SBEMAIL", Tuple.Create("m.email", 0) },
+            { "SBPNR", Tuple.Create("b.[pnr#psd]", 0) },
+            { "SBLA", Tuple.Create("b.[la_eigene#mpd]", 0) },
+            { "SBBETR", Tuple.Create("b.[betrag#abr]", 2) },
+            { "SBGESCHL", Tuple.Create("m.[geschlecht#psd]", 0) },
+            { "SBVORN", Tuple.Create("m.[vorname#psd]", 0) },
+            { "SBNAME", Tuple.Create("m.[familienname#psd]", 0) },
+            { "SBUNAME", Tuple.Create("COALESCE(a.[name_unternehmen_kurz#mad], a.[name_unternehmen_lang#mad])", 0) },
+            { "SBUSTR", Tuple.Create("a.[strasse#mad]", 0) },
+            { "SBUPLZ", Tuple.Create("a.[plz#mad]", 0) },
+            { "SBUORT", Tuple.Create("a.[ort#mad]", 0) },
+            { "SBPSTR", Tuple.Create("m.[strasse#psd]", 0) },
+            { "SBPPLZ", Tuple.Create("m.[plz#psd]", 0) },
+            { "SBPORT", Tuple.Create("m.[ort#psd]", 0) },
+            { "SBEMAIL", Tuple.Create("m.[email#psd]", 0) },
         };
 
         public static string ReceiverExe
@@ -116,14 +118,14 @@ namespace Datev.CC.Interfaces
             int to = int.Parse(mon.Groups[4].Value) * 100 + int.Parse(mon.Groups[3].Value);
             List<string> kzfs = parts.Skip(3).Select(p => Regex.Match(p, "^KZF=(.*?)POS=")).Where(m => m.Success).Select(m => m.Groups[1].Value).ToList();
 
-            string sql = "SELECT b.monat, v.abrechnung_stand, " + string.Join(", ", kzfs.Select(k => Kzfs.ContainsKey(k) ? Kzfs[k].Item1 : "NULL"))
-                + " FROM DATEV.u_lod_buchungen b"
-                + " JOIN DATEV.u_lod_mitarbeiter m ON m.bnr = b.bnr AND m.mnr = b.mnr AND m.pnr = b.pnr"
-                + " JOIN DATEV.u_lod_mpd_adr_daten a ON a.bnr = b.bnr AND a.mnr = b.mnr"
-                + " JOIN DATEV.u_lod_mv_mandant_verwaltung v ON v.bnr = b.bnr AND v.mnr = b.mnr"
-                + " WHERE b.bnr = @bnr AND b.mnr BETWEEN @mnrVon AND @mnrBis AND b.monat BETWEEN @von AND @bis"
-                + " AND (@nbw = 1 OR b.nachberechnung = 0)"
-                + " ORDER BY b.mnr, b.pnr, b.monat, b.lohnart";
+            string sql = "SELECT b.[abr_monat#abr], (SELECT MAX(v.abrechnung_stand) FROM DATEV.u_lod_mv_mandant_verwaltung v WHERE v.bnr = b.bnr AND v.mnr = b.mnr), "
+                + string.Join(", ", kzfs.Select(k => Kzfs.ContainsKey(k) ? Kzfs[k].Item1 : "NULL"))
+                + " FROM DATEV.u_lod_abr_buchungen b"
+                + " LEFT JOIN DATEV.u_lod_psd_mitarbeiter m ON m.bnr = b.bnr AND m.mnr = b.mnr AND m.[pnr#psd] = b.[pnr#psd]"
+                + " LEFT JOIN DATEV.u_lod_mpd_adr_daten a ON a.bnr = b.bnr AND a.mnr = b.mnr"
+                + " WHERE b.bnr = @bnr AND b.mnr BETWEEN @mnrVon AND @mnrBis AND b.[abr_monat#abr] BETWEEN @von AND @bis"
+                + " AND (@nbw = 1 OR b.[nachberechnung#abr] = 0)"
+                + " ORDER BY b.mnr, b.[pnr#psd], b.[abr_monat#abr], b.[la_eigene#mpd]";
 
             StringBuilder records = new StringBuilder();
             int count = 0;
@@ -142,8 +144,7 @@ namespace Datev.CC.Interfaces
                 {
                     // only months the pair has billed
                     int monat = Convert.ToInt32(r[0]);
-                    DateTime stand = Convert.ToDateTime(r[1]);
-                    if (monat > stand.Year * 100 + stand.Month)
+                    if (r[1] == DBNull.Value || monat > Convert.ToDateTime(r[1]).Year * 100 + Convert.ToDateTime(r[1]).Month)
                         continue;
                     records.AppendFormat("{0:00}{1:0000}", monat % 100, monat / 100).Append(Delimiter);
                     for (int i = 0; i < kzfs.Count; i++)
@@ -163,9 +164,9 @@ namespace Datev.CC.Interfaces
         {
             if (value == null || value == DBNull.Value)
                 return "";
-            if (value is decimal || value is double || value is float)
-                return decimal.Round(Convert.ToDecimal(value) * (decimal)Math.Pow(10, decimals)).ToString("0", CultureInfo.InvariantCulture);
-            return Convert.ToString(value, CultureInfo.InvariantCulture).Trim().Replace(Delimiter, ' ');
+            if (value is string)
+                return ((string)value).Trim().Replace(Delimiter, ' ');
+            return decimal.Round(Convert.ToDecimal(value) * (decimal)Math.Pow(10, decimals)).ToString("0", CultureInfo.InvariantCulture);
         }
 
         /// <summary>

@@ -70,7 +70,7 @@ namespace FV.Tests
     }
 
     /// <summary>
-    /// One request for consultant 4711, client 101, March 2024 sent through the communication
+    /// One request for consultant 4711, client 101, January 2024 sent through the communication
     /// centre stand-in, answered and handed to the receiver program.
     /// </summary>
     public class SentRequestFixture
@@ -84,7 +84,7 @@ namespace FV.Tests
 
             Request = new TestRequest();
             string file;
-            Assert.True(Request.GenerateDalmQueryXmlFileAbsYear("4711", new[] { "101" }, out file, 32024, 32024, false, true, false).OpSucceeded);
+            Assert.True(Request.GenerateDalmQueryXmlFileAbsYear("4711", new[] { "101" }, out file, 12024, 12024, false, true, false).OpSucceeded);
             RequestFile = file;
             ICContext ccc = Request.RzFldMgr.CreateContext("FV.Tests");
             Assert.True(Request.RzFldMgr.SendRzTask(Globals.CCManager, ccc));
@@ -139,8 +139,8 @@ namespace FV.Tests
         public void AnswerFieldsLandInTheirColumns()
         {
             Assert.Equal(new[] { "_ABR_INTERVAL", "PersNr", "Lohnart", "Betrag", "Vorname", "bnr", "mnr" }, _f.Answer.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
-            Assert.NotEmpty(_f.Answer.Rows);
-            // TODO: values of the LODAS sample bookings
+            Assert.Equal(9, _f.Answer.Rows.Count);
+            Assert.Equal(new object[] { "012024", 1m, 1000m, 2250m, "Anna", 4711, 101 }, _f.Answer.Rows[0].ItemArray);
         }
 
         [Fact]
