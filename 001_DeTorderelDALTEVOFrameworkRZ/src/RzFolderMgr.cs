@@ -273,13 +273,13 @@ namespace De.Torderel.DALTEVO.Framework.RZ
         }
 
         /// <summary>
-        /// Watches the request XML's directory for the receiver's receive_*.daltevo notification.
+        /// Watches the request XML's directory for the receiver's receive_*.daltevo notification;
+        /// the handler runs once per notification, when it is created.
         /// </summary>
         public void StartFileSystemWatcher(FileSystemEventHandler handler)
         {
             _fsWatcher = new FileSystemWatcher(Path.GetDirectoryName(_currentRzFolder.Definition.FqXmlRequestFile), "receive_*.daltevo");
             _fsWatcher.Created += handler;
-            _fsWatcher.Changed += handler;
             _fsWatcher.EnableRaisingEvents = true;
         }
 

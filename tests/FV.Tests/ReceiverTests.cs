@@ -80,7 +80,7 @@ namespace FV.Tests
             Root = TestRequest.NewRoot();
             Environment.SetEnvironmentVariable("DALTEVO_FV_EXE", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "De.Torderel.DALTEVO.Framework.FV.exe"));
             Globals.Init(new WorkItem(), InitType.Everything);
-            ComputingCentre.StepDelay = 0;
+            ComputingCentre.StepDelay = 100;
 
             Request = new TestRequest();
             string file;
