@@ -6,7 +6,7 @@ using System.Data;
 
 namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Helper.Rz
 {
-    public abstract class DatenRzCommon : Datev.DALTEVO.Framework.RZ.DatenRZ
+    public abstract class DatenRzCommon : De.Torderel.DALTEVO.Framework.RZ.DatenRZ
     {
         public bool UseNachberWerte { get; set; }
 

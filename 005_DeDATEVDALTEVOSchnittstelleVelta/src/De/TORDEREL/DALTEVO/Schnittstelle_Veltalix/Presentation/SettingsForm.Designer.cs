@@ -1,4 +1,4 @@
-namespace De.TORDEREL.DALTEVO.Schnittstelle_Veltalix.Presentation
+namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Presentation
 {
     using System;
     using System.Collections.Generic;
@@ -666,7 +666,7 @@ namespace De.TORDEREL.DALTEVO.Schnittstelle_Veltalix.Presentation
             //
             this.btnEinzelLR.Anchor = ((AnchorStyles)((((AnchorStyles.Top | AnchorStyles.Left)
             | AnchorStyles.Right))));
-            this.btnEinzelLR.Image = global::De.TORDEREL.DALTEVO.Schnittstelle_Veltalix.Properties.Resources.FI_Verschieben_nach_rechts_16x16;
+            this.btnEinzelLR.Image = global::De.DATEV.DALTEVO.Schnittstelle_Veltalix.Properties.Resources.FI_Verschieben_nach_rechts_16x16;
             this.btnEinzelLR.Location = new Point(207, 111);
             this.btnEinzelLR.Name = "btnEinzelLR";
             this.btnEinzelLR.Size = new Size(40, 23);
@@ -678,7 +678,7 @@ namespace De.TORDEREL.DALTEVO.Schnittstelle_Veltalix.Presentation
             //
             this.btnEinzelRL.Anchor = ((AnchorStyles)((((AnchorStyles.Top | AnchorStyles.Left)
             | AnchorStyles.Right))));
-            this.btnEinzelRL.Image = global::De.TORDEREL.DALTEVO.Schnittstelle_Veltalix.Properties.Resources.FI_Verschieben_nach_links_16x16;
+            this.btnEinzelRL.Image = global::De.DATEV.DALTEVO.Schnittstelle_Veltalix.Properties.Resources.FI_Verschieben_nach_links_16x16;
             this.btnEinzelRL.Location = new Point(207, 145);
             this.btnEinzelRL.Name = "btnEinzelRL";
             this.btnEinzelRL.Size = new Size(40, 23);
@@ -690,7 +690,7 @@ namespace De.TORDEREL.DALTEVO.Schnittstelle_Veltalix.Presentation
             //
             this.btnAlleLR.Anchor = ((AnchorStyles)((((AnchorStyles.Top | AnchorStyles.Left)
             | AnchorStyles.Right))));
-            this.btnAlleLR.Image = global::De.TORDEREL.DALTEVO.Schnittstelle_Veltalix.Properties.Resources.FI_Alle_verschieben_nach_rechts_16x16;
+            this.btnAlleLR.Image = global::De.DATEV.DALTEVO.Schnittstelle_Veltalix.Properties.Resources.FI_Alle_verschieben_nach_rechts_16x16;
             this.btnAlleLR.Location = new Point(207, 179);
             this.btnAlleLR.Name = "btnAlleLR";
             this.btnAlleLR.Size = new Size(40, 23);
@@ -702,7 +702,7 @@ namespace De.TORDEREL.DALTEVO.Schnittstelle_Veltalix.Presentation
             //
             this.btnAlleRL.Anchor = ((AnchorStyles)((((AnchorStyles.Top | AnchorStyles.Left)
             | AnchorStyles.Right))));
-            this.btnAlleRL.Image = global::De.TORDEREL.DALTEVO.Schnittstelle_Veltalix.Properties.Resources.FI_Alle_verschieben_nach_links_16x16;
+            this.btnAlleRL.Image = global::De.DATEV.DALTEVO.Schnittstelle_Veltalix.Properties.Resources.FI_Alle_verschieben_nach_links_16x16;
             this.btnAlleRL.Location = new Point(207, 213);
             this.btnAlleRL.Name = "btnAlleRL";
             this.btnAlleRL.Size = new Size(40, 23);
