@@ -228,7 +228,7 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Presentation
          // grbxBerater
          // 
          this.grbxBerater.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right)));
-         this.grbxBerater.AutoSize = true;
+         this.grbxBerater.AutoSize = false;
          this.grbxBerater.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
          this.tlpMain.SetColumnSpan(this.grbxBerater, 3);
          this.grbxBerater.Controls.Add(this.tlpBeraterMandant);
@@ -347,7 +347,7 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Presentation
          // grbxAusgabe
          // 
          this.grbxAusgabe.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right)));
-         this.grbxAusgabe.AutoSize = true;
+         this.grbxAusgabe.AutoSize = false;
          this.grbxAusgabe.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
          this.tlpMain.SetColumnSpan(this.grbxAusgabe, 3);
          this.grbxAusgabe.Controls.Add(this.tlpSpeicherort);
@@ -488,7 +488,7 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Presentation
          // grbxAbrechnungszeitraum
          // 
          this.grbxAbrechnungszeitraum.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right)));
-         this.grbxAbrechnungszeitraum.AutoSize = true;
+         this.grbxAbrechnungszeitraum.AutoSize = false;
          this.grbxAbrechnungszeitraum.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
          this.tlpMain.SetColumnSpan(this.grbxAbrechnungszeitraum, 3);
          this.grbxAbrechnungszeitraum.Controls.Add(this.tlpAbrechnungszeitraum);
