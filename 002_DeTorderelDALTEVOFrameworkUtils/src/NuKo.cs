@@ -648,7 +648,7 @@ namespace De.Torderel.DALTEVO.Framework.Utils
         /// <summary>
         /// Each component carries a list of roles, and the global role matches entries of type
         /// ConsultantClientEmployee or ConsultantClient. The CheckAuthEntry overload is picked by
-        /// the entry's data type. Here the outcome is kept directly in bRetval across all entries
+        /// the entry's data type. Here the Allow outcome is kept directly in bRetval across all entries
         /// and components, and default Allow is ORed in after each component.
         /// </summary>
         private bool IsInRole(IDictionary<string, IList<string>> componentRoles, int Berater, int Mandant, int PNr)
@@ -727,17 +727,18 @@ namespace De.Torderel.DALTEVO.Framework.Utils
                             }
                             else
                             {
+                                bool denyPassed;
                                 if (entry.DataDescription.DataType == AuthorizationEntryDataType.ConsultantClient)
                                 {
-                                    bRetval = CheckAuthEntry(entry, Berater, Mandant).Allowed;
+                                    denyPassed = CheckAuthEntry(entry, Berater, Mandant).Allowed;
                                 }
                                 else
                                 {
-                                    bRetval = CheckAuthEntry(entry, Berater, Mandant, PNr).Allowed;
+                                    denyPassed = CheckAuthEntry(entry, Berater, Mandant, PNr).Allowed;
                                 }
                                 // A failing Deny entry ends the whole check with false, before
                                 // later entries or components are looked at.
-                                if (bRetval == false)
+                                if (denyPassed == false)
                                 {
                                     return false;
                                 }
