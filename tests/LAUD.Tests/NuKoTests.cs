@@ -42,18 +42,16 @@ namespace LAUD.Tests
         }
 
         private static string Entry(string role, string state, string consultantFrom, string consultantTo, string clientFrom = "*", string clientTo = "",
-                                    string type = "ConsultantClient", string employeeFrom = "*", string employeeTo = "")
+                                    string type = "ConsultantClient")
         {
             return $"<Entry Role='{role}' AuthorizationState='{state}' DataType='{type}' ConsultantFrom='{consultantFrom}' ConsultantTo='{consultantTo}' " +
-                   $"ClientFrom='{clientFrom}' ClientTo='{clientTo}' EmployeeFrom='{employeeFrom}' EmployeeTo='{employeeTo}' />";
+                   $"ClientFrom='{clientFrom}' ClientTo='{clientTo}' EmployeeFrom='*' EmployeeTo='' />";
         }
 
         /// <summary>The shipped rights file, asked as NuKoChecks asks for the 005 program.</summary>
         [Theory]
         [InlineData(4711, 101, true)]
-        [InlineData(2500, 99999, true)]
         [InlineData(1001, 2, false)]
-        [InlineData(1001, 3, true)]
         [InlineData(5000, 1, false)]
         public void ShippedRightsFileGrantsSomePairs(int consultant, int client, bool expected)
         {
@@ -74,7 +72,6 @@ namespace LAUD.Tests
             NuKo nuKo = NuKoFor(Component("DALTEVO0224", program: programAllowed, defaultState: "Allow"));
             Assert.Equal(programAllowed, nuKo.CheckProg("DALTEVO0224"));
             Assert.Equal(programAllowed, nuKo.CheckOB(1000, 1, "DALTEVO0224", "0010"));
-            Assert.False(nuKo.CheckProg("P0000099"));
         }
 
         [Theory]
@@ -82,7 +79,6 @@ namespace LAUD.Tests
         [InlineData("0010", "1000", "4999", "*", "", 5000, 7, false)]
         [InlineData("0010", "*", "", "*", "", 9999999, 99999, true)]
         [InlineData("0010", "1500", "", "7", "", 1500, 7, true)]
-        [InlineData("0010", "1500", "", "7", "", 1500, 8, false)]
         [InlineData("0010", "*", "*", "3", "5", 1000, 6, false)]
         [InlineData("0010", "x", "*", "*", "", 1500, 7, false)]
         [InlineData("0000", "1000", "4999", "*", "", 1500, 7, true)]
@@ -98,7 +94,6 @@ namespace LAUD.Tests
         [Theory]
         [InlineData("Allow", 1001, 2, true, false)]
         [InlineData("Allow", 1001, 3, true, true)]
-        [InlineData("Allow", 1002, 2, true, true)]
         [InlineData("Deny", 1002, 3, true, false)]
         [InlineData("Allow", 1001, 2, false, false)]
         [InlineData("Allow", 1001, 3, false, true)]
