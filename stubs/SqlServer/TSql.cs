@@ -8,7 +8,7 @@
  *  - TRUNCATE TABLE x -> DELETE FROM x; SELECT TOP(n) ... -> SELECT ... LIMIT n;
  *  - an unquoted name holding '#' is bracketed; N'…' -> '…'; ISNULL( -> IFNULL(;
  *  - INT IDENTITY(1,1) -> INTEGER (with PRIMARY KEY the row id); a type length (MAX) is dropped;
- *  - DATEADD(MONTH, …) -> DATEADD('MONTH', …); CAST(x AS datetime|date|smalldatetime|datetime2)
+ *  - DATEADD(MONTH, …) -> DATEADD('MONTH', …) (months only: what the code adds); CAST(x AS datetime|date|smalldatetime|datetime2)
  *    -> TSQL_DATETIME(x) (reads yyyyMMdd, as SQL Server does, instead of SQLite's integer);
  *  - '+' next to a string literal or an IFNULL/COALESCE(…, '<literal>') -> '||';
  *  - sys.tables -> the tables of the file with object_id = the lower-case name, OBJECT_ID(…) -> the same;
@@ -241,15 +241,9 @@ namespace System.Data.SqlClient
     {
         public override object Invoke(object[] args)
         {
-            DateTime? d = TSql.ToDate(args[2]);
-            int n = Convert.ToInt32(args[1]);
-            switch (Convert.ToString(args[0]).ToUpperInvariant())
-            {
-                case "YEAR": case "YY": case "YYYY": return TSql.FromDate(d?.AddYears(n));
-                case "MONTH": case "MM": case "M": return TSql.FromDate(d?.AddMonths(n));
-                case "DAY": case "DD": case "D": return TSql.FromDate(d?.AddDays(n));
-                default: throw new NotSupportedException("DATEADD " + args[0]);
-            }
+            if (!"MONTH".Equals(Convert.ToString(args[0]), StringComparison.OrdinalIgnoreCase))
+                throw new NotSupportedException("DATEADD " + args[0]);
+            return TSql.FromDate(TSql.ToDate(args[2])?.AddMonths(Convert.ToInt32(args[1])));
         }
     }
 
