@@ -35,7 +35,7 @@ namespace FV.Tests
         /// </summary>
         public static string NewRoot()
         {
-            string root = Path.Combine(Path.GetTempPath(), "fvtests_" + Guid.NewGuid().ToString("N"));
+            string root = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TestRoots", Guid.NewGuid().ToString("N"));
             string source = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DALTEVO");
             foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
             {
