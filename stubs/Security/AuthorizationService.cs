@@ -26,7 +26,7 @@ namespace Datev.Framework.Security.Authorization
 {
     public class AuthorizationService : IAuthorizationService
     {
-        public const string RightsFileName = "NuKoRechte.xml";
+        private const string RightsFileName = "NuKoRechte.xml";
 
         private readonly XElement _rights;
 
