@@ -102,6 +102,8 @@ namespace Microsoft.Office.Interop.Excel
         private string _path;
         private readonly bool _readOnly;
         private IXLWorksheet _activeSheet;
+        // formula cells keep their calculated value in the file, as Excel writes them
+        private static readonly SaveOptions SavedAsExcelDoes = new SaveOptions { EvaluateFormulasBeforeSaving = true };
 
         internal Workbook(Application app, XLWorkbook xl, string path, bool readOnly)
         {
@@ -142,7 +144,7 @@ namespace Microsoft.Office.Interop.Excel
             {
                 throw Interop.Error("The workbook has no file of its own or is read-only; use SaveAs.");
             }
-            XL.SaveAs(_path);
+            XL.SaveAs(_path, SavedAsExcelDoes);
         }
 
         /// <summary>Writes the workbook as .xlsx (the only format offered) and binds it to the new file.</summary>
@@ -154,7 +156,7 @@ namespace Microsoft.Office.Interop.Excel
             {
                 throw Interop.Error("File format " + FileFormat + " is not offered; only xlOpenXMLWorkbook (.xlsx).");
             }
-            XL.SaveAs((string)Filename);
+            XL.SaveAs((string)Filename, SavedAsExcelDoes);
             _path = (string)Filename;
         }
 
