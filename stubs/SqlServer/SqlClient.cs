@@ -1,7 +1,8 @@
 /*
  * Stand-in for System.Data.SqlClient (SQL Server client), which has no server on these machines.
  * Only the members the code calls. The work goes to SQLite through Mono.Data.Sqlite: one SQLite
- * file per database, named by AttachDbFilename in the connection string. A database file that
+ * file per database, named by AttachDbFilename in the connection string (or, for a server
+ * connection, <Data Source folder>/<Initial Catalog>.MDF). A database file that
  * does not exist yet is created; when a script SqlServer.<FILE NAME>.sql ships with the stand-in
  * (LODAS.sql, LUG.sql, embedded by Directory.Build.props), its schema and sample rows are loaded
  * into it. The T-SQL text is rewritten only where SQLite rejects or misreads it (TSql.cs). Results
@@ -40,9 +41,11 @@ namespace System.Data.SqlClient
         public void Open()
         {
             var csb = new DbConnectionStringBuilder { ConnectionString = ConnectionString };
-            if (!csb.ContainsKey("AttachDbFilename"))
+            // without AttachDbFilename: a server (Data Source) is a folder holding its databases (Initial Catalog) as <catalog>.MDF
+            string server = csb.ContainsKey("Data Source") ? (string)csb["Data Source"] : "";
+            if (!csb.ContainsKey("AttachDbFilename") && !(csb.ContainsKey("Initial Catalog") && Directory.Exists(server)))
                 throw new SqlException("A network-related error occurred while establishing a connection to SQL Server: the server was not found.");
-            string file = (string)csb["AttachDbFilename"];
+            string file = csb.ContainsKey("AttachDbFilename") ? (string)csb["AttachDbFilename"] : Path.Combine(server, csb["Initial Catalog"] + ".MDF");
             string script = TSql.Script(Path.GetFileNameWithoutExtension(file));
             bool load = script != null && !File.Exists(file);
             try
