@@ -381,6 +381,9 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Presentation
         /// </summary>
         private void cboAbrSystem_SelectedIndexChanged(object sender, EventArgs e)
         {
+            // Binding the combo can report the same index more than once: each fill starts empty.
+            this.listVerfuegbareLA.Items.Clear();
+            this.listBerueckLA.Items.Clear();
             var selectedItem = (KeyValuePair<int, string>)cboAbrSystem.SelectedItem;
             switch (selectedItem.Key)
             {
