@@ -5,6 +5,7 @@
  */
 using System;
 using System.Data;
+using System.IO;
 using De.Torderel.DALTEVO.Framework.XLS;
 
 class Program
@@ -18,6 +19,7 @@ class Program
         table.Rows.Add("Meyer", 1234.5m);
         table.Rows.Add("Schulz", 99.25m);
 
+        File.Delete(Path.Combine(dir, "Beispiel.xlsx"));   // CreateWorkbook creates no file that exists already
         var excel = new ExcelClass();
         var wb = excel.CreateWorkbook(dir, "Beispiel.xlsx");
         var ws = excel.CreateWorksheet(wb, "Daten");
@@ -36,7 +38,7 @@ class Program
         excel.CloseExcel();
         excel.Dispose();
 
-        DataTable read = excel.GetFileData(System.IO.Path.Combine(dir, "Beispiel.xlsx"), true).Tables["Daten$"];
+        DataTable read = excel.GetFileData(Path.Combine(dir, "Beispiel.xlsx"), true).Tables["Daten$"];
         foreach (DataRow row in read.Rows)
         {
             Console.WriteLine(row["Name"] + ": " + row["Betrag"]);

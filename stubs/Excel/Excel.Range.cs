@@ -54,7 +54,7 @@ namespace Microsoft.Office.Interop.Excel
         public dynamic this[object RowIndex, object ColumnIndex]
         {
             get { return CellAt(RowIndex, ColumnIndex); }
-            set { CellAt(RowIndex, ColumnIndex).Write(value, true); }
+            set { CellAt(RowIndex, ColumnIndex).Write((object)value, true); }
         }
 
         private Range CellAt(object row, object column)
