@@ -227,6 +227,7 @@ namespace System.Data.SqlClient
                         r.GetValues(values);
                         rows.Add(values);
                     }
+                    var scales = new int[schema.Rows.Count];
                     for (int i = 0; i < schema.Rows.Count; i++)
                     {
                         string name = r.GetName(i), unique = name;
@@ -234,9 +235,10 @@ namespace System.Data.SqlClient
                             unique = name + n;
                         Type declared = string.IsNullOrEmpty(schema.Rows[i]["DataTypeName"] as string) ? null : (Type)schema.Rows[i]["DataType"];
                         table.Columns.Add(unique, declared ?? TSql.TypeOf(rows.Select(v => v[i])));
+                        scales[i] = declared == typeof(decimal) && !(schema.Rows[i]["NumericScale"] is DBNull) ? System.Convert.ToInt32(schema.Rows[i]["NumericScale"]) : -1;
                     }
                     foreach (object[] values in rows)
-                        table.Rows.Add(values.Select((v, i) => TSql.Convert(v, table.Columns[i].DataType)).ToArray());
+                        table.Rows.Add(values.Select((v, i) => TSql.Convert(v, table.Columns[i].DataType, scales[i])).ToArray());
                 }
             }
             catch (SqliteException ex)

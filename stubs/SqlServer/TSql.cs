@@ -91,8 +91,12 @@ namespace System.Data.SqlClient
             return typeof(string);
         }
 
-        internal static object Convert(object value, Type type)
+        /// <summary>A value as a column of that type holds it; a decimal of a DECIMAL(p,s) column keeps s places, as
+        /// SqlClient gives it (-44.00, not -44).</summary>
+        internal static object Convert(object value, Type type, int scale = -1)
         {
+            if (scale >= 0 && scale <= 28 && type == typeof(decimal) && !(value is DBNull))
+                return Math.Round((decimal)Convert(value, type), scale) + new decimal(0, 0, 0, false, (byte)scale);
             if (value is DBNull || value.GetType() == type)
                 return value;
             if (type == typeof(DateTime) && value is string s)

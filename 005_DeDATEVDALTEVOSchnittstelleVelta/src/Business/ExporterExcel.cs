@@ -44,7 +44,7 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Business
                 eExDriver.GetUsedRange(out var rStart, out var cStart, out var rEnd, out var cEnd);
 
                 // set default number-column ('Aufladebetrag') format to two decimal numbers; 
-                eExDriver.SetCellValueFormat(rowstart, 8, "#.##0,00", rEnd - 1, 1);
+                eExDriver.SetCellValueFormat(rowstart, 8, "#,##0.00", rEnd - 1, 1);
 
                 // save changes
                 eExDriver.SaveWorkbook();
