@@ -23,8 +23,9 @@ namespace Velta.Tests
         }
 
         /// <summary>
-        /// Two wage types moved to the chosen list and saved are chosen when the dialog opens
-        /// again, and the database holds exactly those; a move left with Abbrechen is not kept.
+        /// Two wage types moved together to the chosen list leave the available list; saved, they
+        /// are chosen when the dialog opens again, and the database holds exactly those; a move
+        /// left with Abbrechen is not kept.
         /// </summary>
         [Theory]
         [InlineData(0, 4711, 102, "1000 2000 3100 4200")]
@@ -38,6 +39,7 @@ namespace Velta.Tests
                 left.SetSelected(1, true);
                 left.SetSelected(3, true);
                 ProgramFixture.Handle(dialog, "btnEinzelLR_Click");
+                Assert.Equal(string.Join(" ", available.Split(' ')[0], available.Split(' ')[2]), Listed(dialog, "listVerfuegbareLA"));
                 ProgramFixture.Handle(dialog, "btnSpeichernSchliessen_Click");
             }
             string chosen = string.Join(" ", available.Split(' ')[1], available.Split(' ')[3]);

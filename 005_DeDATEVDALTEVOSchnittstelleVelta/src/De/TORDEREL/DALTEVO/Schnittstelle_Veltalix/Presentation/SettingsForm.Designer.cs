@@ -297,9 +297,10 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Presentation
                 this.listBerueckLA.Items.Add(item);
             }
 
-            while (this.listVerfuegbareLA.SelectedItems.Count > 0)
+            // Removing one item may clear the others' selection (Mono), so remove a copy of the selection.
+            foreach (var item in this.listVerfuegbareLA.SelectedItems.Cast<object>().ToList())
             {
-                this.listVerfuegbareLA.Items.Remove(this.listVerfuegbareLA.SelectedItems[0]);
+                this.listVerfuegbareLA.Items.Remove(item);
             }
 
             this.SortiereLohnarten(this.listVerfuegbareLA);
@@ -319,9 +320,9 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Presentation
                 this.listVerfuegbareLA.Items.Add(item);
             }
 
-            while (this.listBerueckLA.SelectedItems.Count > 0)
+            foreach (var item in this.listBerueckLA.SelectedItems.Cast<object>().ToList())
             {
-                this.listBerueckLA.Items.Remove(this.listBerueckLA.SelectedItems[0]);
+                this.listBerueckLA.Items.Remove(item);
             }
 
             this.SortiereLohnarten(this.listVerfuegbareLA);
@@ -421,9 +422,9 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Presentation
                 this.listBerueckLA.Items.Add(item);
             }
 
-            while (this.listVerfuegbareLA.SelectedItems.Count > 0)
+            foreach (var item in this.listVerfuegbareLA.SelectedItems.Cast<object>().ToList())
             {
-                this.listVerfuegbareLA.Items.Remove(this.listVerfuegbareLA.SelectedItems[0]);
+                this.listVerfuegbareLA.Items.Remove(item);
             }
 
             this.SortiereLohnarten(this.listVerfuegbareLA);
@@ -446,9 +447,9 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Presentation
                 this.listVerfuegbareLA.Items.Add(item);
             }
 
-            while (this.listBerueckLA.SelectedItems.Count > 0)
+            foreach (var item in this.listBerueckLA.SelectedItems.Cast<object>().ToList())
             {
-                this.listBerueckLA.Items.Remove(this.listBerueckLA.SelectedItems[0]);
+                this.listBerueckLA.Items.Remove(item);
             }
 
             this.SortiereLohnarten(this.listVerfuegbareLA);
