@@ -78,5 +78,70 @@ namespace Velta.Tests
             Assert.Empty(context.GetLocalLugData().Rows);
             Assert.Empty(context.GetExportData().Rows);
         }
+
+        /// <summary>An imported LuG row (the columns of u_daltevo_DatenLuG in their order).</summary>
+        private static object[] Booking(int nr, string geschlecht, string vorname, string familienname, decimal betrag, int lohnart)
+        {
+            return new object[] { nr, vorname, familienname, (object)geschlecht ?? DBNull.Value, "Firma", "Privatweg 1", "Werkstr. 2",
+                                  "Dresden", "Leipzig", "1067", "4109", "DEU", "", betrag, lohnart };
+        }
+
+        /// <summary>Generates the export rows of pair 9/9 (wage types 1000 and 4200 chosen) from these imported rows.</summary>
+        private static DataTable Generate(bool sammelLieferung, out bool anredeMissing, out bool tooLong, params object[][] bookings)
+        {
+            AppDataContext context = new AppDataContext();
+            context.TruncateExportDataTable();
+            AppDataSet.LugDataDataTable imported = new AppDataSet.LugDataDataTable();
+            foreach (object[] booking in bookings)
+            {
+                imported.Rows.Add(booking);
+            }
+            context.BulkCopyLugDataTable(imported);
+            ChooseWageTypes(9, 9);
+            new GeneratorExportData().GenerateExportDataFromLuG(sammelLieferung, 9, 9, out anredeMissing, out tooLong);
+            return context.GetExportData();
+        }
+
+        /// <summary>
+        /// The amount sums an employee's positive amounts of the chosen wage types only; an employee with none gets no row.
+        /// </summary>
+        [Fact]
+        public void AmountSumsTheChosenWageTypes()
+        {
+            DataTable rows = Generate(false, out bool _, out bool _,
+                Booking(1, "w", "Anna", "Berg", 100.50m, 1000), Booking(1, "w", "Anna", "Berg", 200m, 1000), Booking(1, "w", "Anna", "Berg", 50m, 1100),
+                Booking(1, "w", "Anna", "Berg", 44m, 4200), Booking(1, "w", "Anna", "Berg", -10m, 4200), Booking(2, "m", "Ben", "Alt", 70m, 1100));
+
+            Assert.Equal("1 344.50", String.Join(" ", rows.AsEnumerable().Select(row => row["ID"] + " " + row["Aufladebetrag"])));
+        }
+
+        /// <summary>
+        /// Gender m/w gives Herr/Frau, none an empty salutation and the warning; the name line is "first last" up to 20
+        /// letters together, "F. last" up to a 19-letter surname, the surname alone up to 21, else empty with the warning.
+        /// </summary>
+        [Theory]
+        [InlineData("w", "Friederike", "Hohenstein", "Frau", "Friederike Hohenstein", false, false)]
+        [InlineData("m", "Hans", "Müller-Lüdenscheidt", "Herr", "H. Müller-Lüdenscheidt", false, false)]
+        [InlineData(null, "Anna", "Graf von Stauffenberg", "", "Graf von Stauffenberg", true, false)]
+        [InlineData("w", "Eva", "Gräfin v. Stauffenberg", "Frau", "", false, true)]
+        public void SalutationAndNameLine(string geschlecht, string vorname, string familienname, string anrede, string zeile1, bool anredeMissing, bool tooLong)
+        {
+            DataTable rows = Generate(false, out bool missing, out bool longName, Booking(7, geschlecht, vorname, familienname, 10m, 1000));
+
+            Assert.Equal(anrede + "|" + zeile1, rows.Rows[0]["Anrede"] + "|" + rows.Rows[0]["AufdruckZeile1"]);
+            Assert.Equal(anredeMissing, missing);
+            Assert.Equal(tooLong, longName);
+        }
+
+        /// <summary>A collective delivery goes to the company's address, otherwise to the employee's; postcodes get five digits.</summary>
+        [Theory]
+        [InlineData(true, "Firma|Werkstr. 2|04109|Leipzig")]
+        [InlineData(false, "Privatweg 1||01067|Dresden")]
+        public void DeliveryAddress(bool sammelLieferung, string address)
+        {
+            DataRow row = Generate(sammelLieferung, out bool _, out bool _, Booking(7, "m", "Ben", "Alt", 10m, 1000)).Rows[0];
+
+            Assert.Equal(address, String.Join("|", row["Adresszeile1"], row["Adresszeile2"], row["PLZ"], row["Ort"]));
+        }
     }
 }
