@@ -79,6 +79,25 @@ namespace Velta.Tests
             Assert.Empty(context.GetExportData().Rows);
         }
 
+        /// <summary>
+        /// A month without bookings (recalculations included, so the employees come without amounts) gives a file with
+        /// the template's header rows only and a protocol that says there is nothing negative.
+        /// </summary>
+        [Fact]
+        public void MonthWithoutBookingsGivesAnEmptyExport()
+        {
+            ChooseWageTypes(4711, 201);
+            string path = Export(4711, 201, 2023, 2, true, out bool _, out bool _);
+
+            using (XLWorkbook workbook = new XLWorkbook(path))
+            {
+                IXLWorksheet sheet = workbook.Worksheet("Personalisierungsvorlage");
+                Assert.Equal(4, sheet.LastRowUsed().RowNumber());
+                Assert.Equal("ID|Anrede", Shown(sheet, 4).Substring(0, 9));
+            }
+            Assert.StartsWith("Es wurden keine Datensätze gefunden", Protocol(path));
+        }
+
         /// <summary>An imported LuG row (the columns of u_daltevo_DatenLuG in their order).</summary>
         private static object[] Booking(int nr, string geschlecht, string vorname, string familienname, decimal betrag, int lohnart)
         {
