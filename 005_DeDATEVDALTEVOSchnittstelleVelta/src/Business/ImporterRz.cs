@@ -69,10 +69,10 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Business
                     // Each request gets a fresh RzCallDalm with the query definition file and the
                     // follow-up-values setting.
                     _rzCallManager.DatenRzWrapper = new RzCallDalm("RzQuery\\RzQueryBuBe0400.xml") { UseNachberWerte = _nachberWerte };
-                    _rzCallManager.StartAbruf(_beraterNr, chunk.ToArray(), _jahr, _monatVon, _lfdJahrVon, _monatBis,
-                        _lfdJahrBis);
                     //Wartet auf das Ende der RZ Abfrage
                     Common.RzSeqAutoResetEvent = new AutoResetEvent(false);
+                    _rzCallManager.StartAbruf(_beraterNr, chunk.ToArray(), _jahr, _monatVon, _lfdJahrVon, _monatBis,
+                        _lfdJahrBis);
                     // Blocks the calling thread until the event is signalled; only then is a new
                     // list started for the next chunk.
                     Common.RzSeqAutoResetEvent.WaitOne();

@@ -1,0 +1,51 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using Datev.CC.Interfaces;
+using De.DATEV.DALTEVO.Schnittstelle_Veltalix.Business;
+using De.DATEV.DALTEVO.Schnittstelle_Veltalix.Data;
+using De.DATEV.DALTEVO.Schnittstelle_Veltalix.Helper.Rz;
+using Xunit;
+
+namespace Velta.Tests
+{
+    [Collection("Program")]
+    public class LodasExportTests
+    {
+        /// <summary>
+        /// The LODAS request as MainForm starts it (one client, month marker 12024, recalculations
+        /// asked for): the computing-centre stand-in answers from the sample bookings of 4711/101,
+        /// the receiver program stores the answer, and the importer's wait ends with the answer in
+        /// u_daltevo_DatenLodas and "Query Complete".
+        /// </summary>
+        [Fact]
+        public void RequestedMonthArrivesInTheLodasTable()
+        {
+            ComputingCentre.StepDelay = 200;
+            List<string> messages = new List<string>();
+            ManualResetEvent complete = new ManualResetEvent(false);
+            RzCallManager manager = new RzCallManager();
+            manager.OnRzProgress = (sender, msg, hint) => { };
+            manager.OnRzQueryComplete = (sender, msg, hint) =>
+            {
+                messages.Add(msg);
+                complete.Set();
+            };
+
+            ImporterRz importer = new ImporterRz(new List<string> { "101" }, manager, 12024, 12024, DateTime.Now.Year, "4711", true, true, true);
+            Thread worker = new Thread(importer.FillDbFromRzData);
+            worker.Start();
+
+            Assert.True(complete.WaitOne(60000));
+            Assert.True(worker.Join(5000));
+            Assert.Equal(new[] { "Query Complete" }, messages);
+            AppDataSet.LodasDataDataTable rows = new AppDataContext().GetLocalBuBeData();
+            Assert.Equal(11, rows.Rows.Count);
+            Assert.All(rows, r => Assert.Equal("012024 4711 101", r["ABR_INTERVAL"] + " " + r["bnr"] + " " + r["mnr"]));
+            Assert.Equal(11105.00m, rows.Sum(r => r.Betrag));
+            AppDataSet.LodasDataRow first = rows.First(r => r.PersNr == 1 && r.Lohnart == 1000 && r.Betrag > 0);
+            Assert.Equal("Bäckerei Sonnenschein", first.Unternehmensname);
+        }
+    }
+}
