@@ -6,9 +6,6 @@ using De.Torderel.DALTEVO.Framework.RZ;
 using De.Torderel.DALTEVO.Framework.Utils;
 using Xunit;
 
-// the tests share the process environment (DALTEVO_ROOT)
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace FV.Tests
 {
     public class RzFolderMgrTests
