@@ -180,9 +180,9 @@ namespace De.Torderel.DALTEVO.Framework.XLS
 
             try
             {
-                // Works on the application's active window, not on myWS itself, and the sheet is
-                // not activated here. The caller must make myWS active first, for example by
-                // calling one of the other methods on it beforehand.
+                // Works on the application's active window, not on myWS itself, so myWS is made
+                // the active sheet first.
+                myWS.Activate();
                 myWS.Application.ActiveWindow.SplitColumn = iColSplit;
                 // SplitColumn is the number of columns left of the split and SplitRow is the
                 // number of rows above it. For example, row split 1 and column split 0 keep only

@@ -151,6 +151,17 @@ namespace XLS.Tests
             Assert.Equal("Liste", saved.PageSetup.Header.Center.GetText(XLHFOccurrence.OddPages));
         }
 
+        [Fact]
+        public void PanesAreFrozenOnTheGivenSheetWhileAnotherIsActive()
+        {
+            Excel.Workbook wb = NewWorkbook(out Excel.Worksheet ws);
+            Xl.CreateWorksheet(wb, "Daten");
+
+            Assert.True(Xl.FreezePanes(ws, 1, 0).OpSucceeded);
+
+            Assert.Equal(1, Saved(wb).SheetView.SplitRow);
+        }
+
         [Theory]
         [InlineData(0, "A")]
         [InlineData(25, "Z")]
