@@ -108,6 +108,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
                 // A column letter followed by row 1 names a single cell, so its Column gives the
                 // column number, for example "C1" gives 3.
                 Int32 iColStart = myRange.Column;
+                ReleaseObject(myRange);
                 myRange = myWS.get_Range(strColEnd + "1", strColEnd + "1");
                 Int32 iColEnd = myRange.Column;
 
@@ -236,8 +237,10 @@ namespace De.Torderel.DALTEVO.Framework.XLS
                 // made.
                 myRange = myWS.get_Range(strColCopyStart + "1", strColCopyStart + "1");
                 Int32 iColCopyStart = myRange.Column;
+                ReleaseObject(myRange);
                 myRange = myWS.get_Range(strColCopyEnd + "1", strColCopyEnd + "1");
                 Int32 iColCopyEnd = myRange.Column;
+                ReleaseObject(myRange);
                 myRange = myWS.get_Range(strColInsert + "1", strColInsert + "1");
                 Int32 iColInsert = myRange.Column;
 

@@ -44,6 +44,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
                 int iColInsert = (int)copy_range.Column;
 
                 //get from cell
+                ReleaseObject(copy_range);
                 copy_range = myWS.get_Range(strColCopy + "1", strColCopy + "1");
                 int iColCopy = (int)copy_range.Column;
 
@@ -123,10 +124,12 @@ namespace De.Torderel.DALTEVO.Framework.XLS
                 int iColInsert = (int)copy_range.Column;
 
                 //get copy start cell
+                ReleaseObject(copy_range);
                 copy_range = myWS.get_Range(strColCopyStart + "1", strColCopyStart + "1");
                 int iColCopyStart = (int)copy_range.Column;
 
                 //get copy end cell
+                ReleaseObject(copy_range);
                 copy_range = myWS.get_Range(strColCopyEnd + "1", strColCopyEnd + "1");
                 int iColCopyEnd = (int)copy_range.Column;
 
@@ -173,6 +176,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
                 int iColCopyStart = (int)copy_range.Column;
 
                 //get copy end cell
+                ReleaseObject(copy_range);
                 copy_range = myWS.get_Range(strColCopyEnd + "1", strColCopyEnd + "1");
                 int iColCopyEnd = (int)copy_range.Column;
 
@@ -219,14 +223,17 @@ namespace De.Torderel.DALTEVO.Framework.XLS
                 int iColInsertStart = (int)copy_range.Column;
 
                 //get insert end cell
+                ReleaseObject(copy_range);
                 copy_range = myWS.get_Range(strColInsertEnd + "1", strColInsertEnd + "1");
                 int iColInsertEnd = (int)copy_range.Column;
 
                 //get copy start cell
+                ReleaseObject(copy_range);
                 copy_range = myWS.get_Range(strColCopyStart + "1", strColCopyStart + "1");
                 int iColCopyStart = (int)copy_range.Column;
 
                 //get copy end cell
+                ReleaseObject(copy_range);
                 copy_range = myWS.get_Range(strColCopyEnd + "1", strColCopyEnd + "1");
                 int iColCopyEnd = (int)copy_range.Column;
 
@@ -260,6 +267,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
         {
             Result result = new Result(false, string.Empty);
             Range copy_range = null;
+            Range insert_range = null;
 
             try
             {
@@ -271,7 +279,8 @@ namespace De.Torderel.DALTEVO.Framework.XLS
                 copy_range = myWS.get_Range(myWS.Cells[iRowCopyStart, iColCopyStart], myWS.Cells[iRowCopyEnd, iColCopyEnd]);
                 // Range.Copy with a destination argument writes straight into the rectangle
                 // between the two insert corners.
-                copy_range.Copy(myWS.get_Range(myWS.Cells[iRowInsertStart, iColInsertStart], myWS.Cells[iRowInsertEnd, iColInsertEnd]));
+                insert_range = myWS.get_Range(myWS.Cells[iRowInsertStart, iColInsertStart], myWS.Cells[iRowInsertEnd, iColInsertEnd]);
+                copy_range.Copy(insert_range);
                 // This line runs only when Copy returned without throwing, and it is the only
                 // place where a CopyCells result is marked as successful.
                 result.OpSucceeded = true;
@@ -285,6 +294,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
             finally
             {
                 ReleaseObject(copy_range);
+                ReleaseObject(insert_range);
             }
             return result;
         }
@@ -378,6 +388,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
                 copy_range = myWS.get_Range(strColDeleteStart + "1", strColDeleteStart + "1");
                 int iColDeleteStart = (int)copy_range.Column;
 
+                ReleaseObject(copy_range);
                 copy_range = myWS.get_Range(strColDeleteEnd + "1", strColDeleteEnd + "1");
                 int iColDeleteEnd = (int)copy_range.Column;
 

@@ -142,6 +142,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
                 // Start and end letters are converted separately, e.g. "C" and "E" give 3 and 5,
                 // so a block three columns wide is deleted.
                 int iColDeleteStart = range.Column;
+                ReleaseObject(range);
                 range = myWS.Range[strColDeleteEnd + "1", strColDeleteEnd + "1"];
                 int iColDeleteEnd = range.Column;
 

@@ -184,6 +184,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
                 {
                     // The DataSet is rebuilt from scratch below, so tables filled by a partly
                     // successful Jet attempt are not kept.
+                    myConn2007.Close();
                     myConn2007 = new OleDbConnection();
                     if (bHeaders)
                     {

@@ -96,8 +96,9 @@ namespace De.Torderel.DALTEVO.Framework.XLS
                 // Column is 1-based, so "C1" gives 3 and "AA1" gives 27. A letter that is not a
                 // valid column makes the Range call throw before any width is set.
                 var iColBegin = range.Column;
-                // The same variable is reused for the end column, so only this second range is
-                // released in the finally block.
+                // The same variable is reused for the end column, so the first range is released
+                // before it is replaced.
+                ReleaseObject(range);
                 range = myWS.Range[strColEnd + "1", strColEnd + "1"];
                 var iColEnd = range.Column;
 
@@ -265,6 +266,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
                 // iRowEnd.
                 range = myWS.Range[strColStart + "1", strColStart + "1"];
                 var iColBegin = range.Column;
+                ReleaseObject(range);
                 range = myWS.Range[strColEnd + "1", strColEnd + "1"];
                 var iColEnd = range.Column;
 
@@ -354,6 +356,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
                 // then 5. The rows used come only from the row parameters.
                 range = myWS.Range[strColStart + "1", strColStart + "1"];
                 var iColBegin = range.Column;
+                ReleaseObject(range);
                 range = myWS.Range[strColEnd + "1", strColEnd + "1"];
                 var iColEnd = range.Column;
 

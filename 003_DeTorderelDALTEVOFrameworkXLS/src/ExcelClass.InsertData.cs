@@ -353,6 +353,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
             var result = new Result(false, string.Empty);
             MSExcel.Range cellStart = null;
             MSExcel.Range cellEnd = null;
+            MSExcel.Range cellOrigin = null;
             try
             {
                 myWS.Activate();
@@ -363,10 +364,10 @@ namespace De.Torderel.DALTEVO.Framework.XLS
                 // Setting Formula stores the string as a formula, so it needs the leading equals
                 // sign and formula syntax in the form the Formula property accepts.
                 cellStart.Formula = strFormula;
-                cellEnd = (MSExcel.Range)myWS.Cells[iRowStart, iColStart];
+                cellOrigin = (MSExcel.Range)myWS.Cells[iRowStart, iColStart];
                 // Resize takes a row count and a column count: rows 2 to 4 and columns 3 to 3 give
                 // Resize[3, 1], a block of three rows in column C starting at row 2.
-                cellEnd = cellEnd.Resize[Math.Abs(iRowEnd - iRowStart) + 1, Math.Abs(iColEnd - iColStart) + 1];
+                cellEnd = cellOrigin.Resize[Math.Abs(iRowEnd - iRowStart) + 1, Math.Abs(iColEnd - iColStart) + 1];
                 // Copying onto a block that includes the source cell also rewrites the source
                 // cell; for a one-cell block it copies the cell onto itself.
                 cellStart.Copy(cellEnd);
@@ -383,6 +384,8 @@ namespace De.Torderel.DALTEVO.Framework.XLS
             finally
             {
                 ReleaseObject(cellStart);
+                ReleaseObject(cellOrigin);
+                ReleaseObject(cellEnd);
             }
             return result;
         }
@@ -409,8 +412,9 @@ namespace De.Torderel.DALTEVO.Framework.XLS
                 cell = (MSExcel.Range)myWS.Cells.Range[strColStart + iRowStart.ToString(), strColStart + iRowStart];
                 var iColStart = cell.Column;
 
-                // The cell variable is reused for the end column, and only this second range is
-                // passed to ReleaseObject in finally.
+                // The cell variable is reused for the end column, so the first range is released
+                // before it is replaced.
+                ReleaseObject(cell);
                 cell = (MSExcel.Range)myWS.Cells.Range[strColEnd + iRowStart.ToString(), strColEnd + iRowStart];
                 var iColEnd = cell.Column;
 

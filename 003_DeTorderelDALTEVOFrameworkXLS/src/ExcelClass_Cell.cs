@@ -74,6 +74,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
                 // "AA" gives 27.
                 cell = myWS.Range[strColStart + "1", strColStart + "1"];
                 int iCol_Start = cell.Column;
+                ReleaseObject(cell);
                 cell = myWS.Range[strColEnd + "1", strColEnd + "1"];
                 int iCol_End = cell.Column;
 
@@ -134,6 +135,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
 
                 cell = myWS.Range[strColStart + "1", strColStart + "1"];
                 int iCol_Start = cell.Column;
+                ReleaseObject(cell);
                 cell = myWS.Range[strColEnd + "1", strColEnd + "1"];
                 int iCol_End = cell.Column;
 
@@ -173,8 +175,10 @@ namespace De.Torderel.DALTEVO.Framework.XLS
                 cell.Borders[xlBorder].Color = System.Drawing.ColorTranslator.ToOle(clLineColor);
                 // The range is rebuilt over the same corners before each border property, so all
                 // three settings land on the same block.
+                ReleaseObject(cell);
                 cell = myWS.Range[myWS.Cells[iRowStart, iColStart], myWS.Cells[iRowEnd, iColEnd]];
                 cell.Borders[xlBorder].LineStyle = xlStyle;
+                ReleaseObject(cell);
                 cell = myWS.Range[myWS.Cells[iRowStart, iColStart], myWS.Cells[iRowEnd, iColEnd]];
                 cell.Borders[xlBorder].Weight = xlWeight;
                 oResult.OpSucceeded = true;
@@ -187,7 +191,8 @@ namespace De.Torderel.DALTEVO.Framework.XLS
             }
             finally
             {
-                // Only the range from the last assignment is passed to ReleaseObject.
+                // The range from the last assignment is released here, the earlier ones before
+                // they were replaced.
                 ReleaseObject(cell);
             }
             return oResult;
@@ -205,6 +210,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
                 // letter-based overloads.
                 cell = myWS.Range[strColStart + "1", strColStart + "1"];
                 int iCol_Start = cell.Column;
+                ReleaseObject(cell);
                 cell = myWS.Range[strColEnd + "1", strColEnd + "1"];
                 int iCol_End = cell.Column;
 
