@@ -135,13 +135,14 @@ namespace Velta.Tests
         }
 
         /// <summary>
-        /// Gender m/w gives Herr/Frau, none an empty salutation and the warning; the name line is "first last" up to 20
-        /// letters together, "F. last" up to a 19-letter surname, the surname alone up to 21, else empty with the warning.
+        /// Gender m/w gives Herr/Frau, none an empty salutation and the warning; the name line has at most 20 characters:
+        /// "first last", else "F. last", else the surname alone, else it stays empty with the warning.
         /// </summary>
         [Theory]
-        [InlineData("w", "Friederike", "Hohenstein", "Frau", "Friederike Hohenstein", false, false)]
-        [InlineData("m", "Hans", "Müller-Lüdenscheidt", "Herr", "H. Müller-Lüdenscheidt", false, false)]
-        [InlineData(null, "Anna", "Graf von Stauffenberg", "", "Graf von Stauffenberg", true, false)]
+        [InlineData("m", "Friedrich", "Hohenstein", "Herr", "Friedrich Hohenstein", false, false)]
+        [InlineData("w", "Friederike", "Hohenstein", "Frau", "F. Hohenstein", false, false)]
+        [InlineData("m", "Hans", "Müller-Lüdenscheidt", "Herr", "Müller-Lüdenscheidt", false, false)]
+        [InlineData(null, "Anna", "Graf von Stauffenberg", "", "", true, true)]
         [InlineData("w", "Eva", "Gräfin v. Stauffenberg", "Frau", "", false, true)]
         public void SalutationAndNameLine(string geschlecht, string vorname, string familienname, string anrede, string zeile1, bool anredeMissing, bool tooLong)
         {

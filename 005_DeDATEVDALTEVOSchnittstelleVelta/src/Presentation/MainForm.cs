@@ -196,7 +196,7 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Presentation
                {
                   MessageBox.Show("Export-Datei mit Warnungen erstellt.\r\n\r\n " +
                                     "Für mindestens eine Person konnte keine Aufdruckzeile 1 erstellt werden,\r\n" +
-                                    "da die Länge auf 21 Zeichen begrentzt und der Nachname zu lang ist.\r\n" +
+                                    "da die Länge auf 20 Zeichen begrentzt und der Nachname zu lang ist.\r\n" +
                                     "Tragen Sie in der Exportdatei (Spalte E) einen Aufrduck für die 1. Zeile der Karte ein,\r\n" +
                                     "da ansonsten der Upload der Datei fehlschlägt.",
                                    "Export mit Warnungen!",
@@ -856,7 +856,7 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Presentation
             {
                MessageBox.Show("Export-Datei mit Warnungen erstellt.\r\n\r\n " +
                                  "Für mindestens eine Person konnte keine Aufdruckzeile 1 erstellt werden,\r\n" +
-                                 "da die Länge auf 21 Zeichen begrentzt und der Nachname zu lang ist.\r\n" +
+                                 "da die Länge auf 20 Zeichen begrentzt und der Nachname zu lang ist.\r\n" +
                                  "Tragen Sie in der Exportdatei (Spalte E) einen Aufrduck für die 1. Zeile der Karte ein,\r\n" +
                                  "da ansonsten der Upload der Datei fehlschlägt.",
                                 "Export mit Warnungen!",
