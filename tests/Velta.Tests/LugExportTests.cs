@@ -7,6 +7,7 @@ using System.Text;
 using ClosedXML.Excel;
 using De.DATEV.DALTEVO.Schnittstelle_Veltalix.Business;
 using De.DATEV.DALTEVO.Schnittstelle_Veltalix.Data;
+using De.DATEV.DALTEVO.Schnittstelle_Veltalix.Helper;
 using Xunit;
 
 namespace Velta.Tests
@@ -162,6 +163,34 @@ namespace Velta.Tests
             DataRow row = Generate(sammelLieferung, out bool _, out bool _, Booking(7, "m", "Ben", "Alt", 10m, 1000)).Rows[0];
 
             Assert.Equal(address, String.Join("|", row["Adresszeile1"], row["Adresszeile2"], row["PLZ"], row["Ort"]));
+        }
+
+        /// <summary>
+        /// The Excel driver that writes the export file: a format covers the given height and width (one row by three
+        /// columns, two rows by one column), gray is set as a colour; a cell's value reads back, each sheet into its own table.
+        /// </summary>
+        [Fact]
+        public void ExcelDriverFormatsAndReads()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "velta-driver-" + Guid.NewGuid().ToString("N") + ".xlsx");
+            using (ExcelDriver driver = new ExcelDriver())
+            {
+                driver.CreateWorkbook(path);
+                driver.CreateWorksheet("Zwei");
+                driver.SetCellFontAttributes(2, 2, "GB", 1, 3);
+                driver.SetCellValueFormat(4, 2, "0.00", 2, 1);
+                driver.SetCellFormula(1, 1, "Wert");
+                Assert.Equal("Wert", driver.GetCellValue(1, 1));
+                driver.SaveWorkbook();
+            }
+
+            using (XLWorkbook workbook = new XLWorkbook(path))
+            {
+                IEnumerable<IXLCell> cells = workbook.Worksheet("Zwei").Range("A1:F7").Cells();
+                Assert.Equal("B2 C2 D2", String.Join(" ", cells.Where(c => c.Style.Font.Bold && c.Style.Fill.BackgroundColor == XLColor.LightGray).Select(c => c.Address)));
+                Assert.Equal("B4 B5", String.Join(" ", cells.Where(c => c.Style.NumberFormat.Format == "0.00").Select(c => c.Address)));
+            }
+            Assert.Equal("Sheet1 Zwei", String.Join(" ", ExcelDriver.GetSheetsDataSet(path, ExcelDriver.GetSheetNames(path)).Tables.Cast<DataTable>().Select(t => t.TableName)));
         }
     }
 }

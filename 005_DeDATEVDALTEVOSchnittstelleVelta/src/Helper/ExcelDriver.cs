@@ -5,7 +5,7 @@
  * methods used. Row and column indices are 1-based and go straight to the Cells indexer. A
  * separate group of static methods reads sheet names and sheet contents through an OleDb
  * connection to the file and needs no application instance. Disposal closes the workbook without
- * saving and releases the COM references.
+ * saving, quits the application and releases the COM references.
  */
 using System;
 using System.Reflection;
@@ -323,16 +323,16 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Helper
             PutRangeMatrix(zeile, spalte, matrix);
         }
 
-        // Returns the cell identified by 'zeile', 'spalte'
+        // Returns the value of the cell identified by 'zeile', 'spalte'
         // zeile - zeile index
         // spalte - spalte index
         public object GetCellValue(int zeile, int spalte)
         {
             NullGuard(_worksheet, "Kein Blatt aktiviert.");
 
-            // Returns the object the Cells indexer yields for that position, without reading any
-            // property of it.
-            return (_worksheet.Cells)[zeile, spalte];
+            // Value2 gives the cell's value as stored, so dates and currency come as plain
+            // numbers.
+            return ((Excel.Range)_worksheet.Cells[zeile, spalte]).Value2;
         }
 
         // Inserts a value into the cell identified by 'zeile', 'spalte'
@@ -370,9 +370,9 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Helper
             // A dynamic variable can hold either a single cell or a range, since both expose
             // Interior, Font and HorizontalAlignment.
             dynamic cell;
-            // Only the exact 1 by 1 default takes the single-cell path. Any other size uses
-            // inclusive corners offset by the counts, so anzZeilen 2 and anzSpalten 1 cover rows
-            // zeile to zeile + 2 and columns spalte to spalte + 1.
+            // Only the exact 1 by 1 default takes the single-cell path. Any other size spans
+            // anzZeilen rows and anzSpalten columns, so anzZeilen 2 and anzSpalten 1 cover rows
+            // zeile to zeile + 1 in column spalte.
             if (anzZeilen == 1 && anzSpalten == 1)
             {
                 cell = ((dynamic)_worksheet).Cells[zeile, spalte];
@@ -381,14 +381,14 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Helper
             {
                 cell = ((dynamic)_worksheet).Range(
                     ((dynamic)_worksheet).Cells[zeile, spalte],
-                    ((dynamic)_worksheet).Cells[zeile + anzZeilen, spalte + anzSpalten]);
+                    ((dynamic)_worksheet).Cells[zeile + anzZeilen - 1, spalte + anzSpalten - 1]);
             }
             // Each letter is tested separately with case-sensitive Contains. Order within the
             // string does not matter, lowercase letters have no effect, and a null formatSpec
             // throws here.
             if (formatSpec.Contains("G"))
             {
-                cell.Interior.Color = Color.LightGray;
+                cell.Interior.Color = ColorTranslator.ToOle(Color.LightGray);
             }
             if (formatSpec.Contains("B"))
             {
@@ -430,7 +430,7 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Helper
         {
             dynamic cell;
             // Follows the same size rule as SetCellFontAttributes: 1 by 1 is one cell, and
-            // anything else spans the inclusive corners offset by the counts.
+            // anything else spans anzZeilen rows and anzSpalten columns.
             if (anzZeilen == 1 && anzSpalten == 1)
             {
                 cell = ((dynamic)_worksheet).Cells[zeile, spalte];
@@ -439,7 +439,7 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Helper
             {
                 cell = ((dynamic)_worksheet).Range(
                     ((dynamic)_worksheet).Cells[zeile, spalte],
-                    ((dynamic)_worksheet).Cells[zeile + anzZeilen, spalte + anzSpalten]);
+                    ((dynamic)_worksheet).Cells[zeile + anzZeilen - 1, spalte + anzSpalten - 1]);
             }
             // The template is an Excel number format code such as "0.00", applied unchanged to
             // every targeted cell.
@@ -511,6 +511,7 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Helper
             // returned.
             DataTable sheets = connection.GetOleDbSchemaTable(OleDbSchemaGuid.Tables,
                 new object[] { null, null, null, "TABLE" });
+            connection.Close();
 
             foreach (DataRow row in sheets.Rows)
             {
@@ -596,7 +597,7 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Helper
                 foreach (var sheetName in sheetNames)
                 {
                     // Sheet names cannot contain ']', so it is stripped to keep the identifier closed
-                    new OleDbDataAdapter("select * from [" + sheetName?.Replace("]", "") + "$]", myConnection).Fill(excelDataSet);
+                    new OleDbDataAdapter("select * from [" + sheetName?.Replace("]", "") + "$]", myConnection).Fill(excelDataSet, sheetName);
                 }
             }
             return excelDataSet;
@@ -657,8 +658,9 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Helper
                     CloseWorkbook(false);
                     ReleaseObject(_workbook);
                 }
-                // The application is released last, after the sheet and workbook references that
-                // belong to it.
+                // The application is told to quit and released last, after the sheet and workbook
+                // references that belong to it.
+                _excelApp.Quit();
                 ReleaseObject(_excelApp);
             }
         }
