@@ -113,14 +113,18 @@ namespace De.Torderel.DALTEVO.Framework.Utils
             return GetDataSet(sql, tableName, ref adapter);
         }
 
-        public DataTable GetDataTable(string sql, string tableName = null)
+        public DataTable GetDataTable(string sql, string tableName = null, params SqlParameter[] parameters)
         {
             try
             {
                 DataTable dt = new DataTable(tableName);
                 using (SqlCommand cmd = new SqlCommand(sql, Connection.Connection))
-                using (SqlDataReader reader = cmd.ExecuteReader())
-                    dt.Load(reader);
+                {
+                    foreach (SqlParameter p in parameters)
+                        cmd.Parameters.Add(p);
+                    using (SqlDataReader reader = cmd.ExecuteReader())
+                        dt.Load(reader);
+                }
                 return dt;
             }
             catch (Exception ex)

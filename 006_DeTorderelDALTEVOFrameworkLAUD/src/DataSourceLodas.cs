@@ -75,8 +75,8 @@ namespace De.Torderel.DALTEVO.Framework.LAUD
                 // key columns and that time keeps only the newest printout per person. The outer
                 // WHERE on probe columns removes the unmatched rows the right join would add. The
                 // left join adds the operational personnel number, or null. Ordering by personnel
-                // number fixes the payslip order in the joined text. The status is inserted via
-                // DateTime.ToString(), whose text follows the current culture.
+                // number fixes the payslip order in the joined text. The status is passed as the
+                // parameter @Abrechnungsstand.
                 strQuery = string.Concat("SELECT probe.[bnr] AS Berater",
                                         "      , probe.[mnr] AS Mandant",
                                         "      , probe.[pnr#psd] AS PersNr",
@@ -96,7 +96,7 @@ namespace De.Torderel.DALTEVO.Framework.LAUD
                                         "           FROM TORDEREL.u_lod_aus_probeauswertungen",
                                         "          WHERE [bnr] = " + strBerater,
                                         "           AND [mnr] = " + strMandant,
-                                        "           AND [abrechnung_stand#aus] = '" + dtAbrechnungsstand.ToString() + "' ",
+                                        "           AND [abrechnung_stand#aus] = @Abrechnungsstand ",
                                         "           AND [auswertungs_nr#aus] = 10",
                                         "          GROUP BY [bnr]",
                                         "                 , [mnr]",
@@ -109,7 +109,7 @@ namespace De.Torderel.DALTEVO.Framework.LAUD
                                         "    AND probe.[auswertungs_nr#aus] = Tab1.[Protokolltyp]",
                                         "  WHERE probe.[bnr] = " + strBerater,
                                         "   AND probe.[mnr] = " + strMandant,
-                                        "   AND probe.[abrechnung_stand#aus] = '" + dtAbrechnungsstand.ToString() + "'",
+                                        "   AND probe.[abrechnung_stand#aus] = @Abrechnungsstand",
                                         "  ORDER BY probe.[bnr]",
                                         "         , probe.[mnr]",
                                         "         , probe.[pnr#psd] ");
@@ -137,7 +137,7 @@ namespace De.Torderel.DALTEVO.Framework.LAUD
                                         "           FROM TORDEREL.u_lod_aus_probeabrechnung",
                                         "          WHERE [bnr] = " + strBerater,
                                         "           AND [mnr] = " + strMandant,
-                                        "           AND [abrechnung_stand#aus] = '" + dtAbrechnungsstand.ToString() + "' ",
+                                        "           AND [abrechnung_stand#aus] = @Abrechnungsstand ",
                                         "           AND [protokolltyp#aus] = 0",
                                         "          GROUP BY [bnr]",
                                         "                 , [mnr]",
@@ -150,12 +150,12 @@ namespace De.Torderel.DALTEVO.Framework.LAUD
                                         "    AND probe.[protokolltyp#aus] = Tab1.[Protokolltyp]",
                                         "  WHERE probe.[bnr] = " + strBerater,
                                         "   AND probe.[mnr] = " + strMandant,
-                                        "   AND probe.[abrechnung_stand#aus] = '" + dtAbrechnungsstand.ToString() + "'",
+                                        "   AND probe.[abrechnung_stand#aus] = @Abrechnungsstand",
                                         "  ORDER BY probe.[bnr]",
                                         "         , probe.[mnr]",
                                         "         , probe.[pnr#psd] ");
             }
-            DataTable dtCurrent = dbLodas.GetDataTable(strQuery);
+            DataTable dtCurrent = dbLodas.GetDataTable(strQuery, null, new SqlParameter("@Abrechnungsstand", dtAbrechnungsstand));
             StringBuilder sbProbeabrechnung = new StringBuilder();
 
             // Printouts are appended back to back without a separator; only the Probeabrechnung
