@@ -5,9 +5,8 @@
  * key down the Controls collections, and writes the stored value into the TextBox, CheckBox,
  * ComboBox or RadioButton it finds. The SaveControlSettings overloads do the reverse:
  * GetControlPaths and GetLeafLevelPath list every leaf control as a dot path, matching rows are
- * updated or new rows added, and UpdateTable writes the DataSet back through the adapter. Adapter
- * and DataSet are static, so all instances share them, and the constructor must have filled them
- * before any load or save.
+ * updated or new rows added, and UpdateTable writes the DataSet back through the adapter. Each
+ * instance has its own adapter and DataSet, filled by its constructor.
  */
 using System;
 using System.Collections.Generic;
@@ -26,17 +25,15 @@ namespace De.Torderel.DALTEVO.Framework.Utils
         private DBFunctions _myDBFunctions;
 
         /// <summary>
-        /// Static, so shared by all instances: the constructor fills it and both save overloads use
-        /// it to write the table back, so a later instance replaces the adapter of an earlier one.
+        /// Filled by the constructor; both save overloads use it to write the table back.
         /// </summary>
-        private static SqlDataAdapter _daAdapter;
+        private SqlDataAdapter _daAdapter;
 
         /// <summary>
-        /// Static cache of the whole settings table for all form numbers, shared by all instances;
-        /// rows are read and changed here and reach the database only when a save calls
-        /// UpdateTable.
+        /// Cache of the whole settings table for all form numbers; rows are read and changed here
+        /// and reach the database only when a save calls UpdateTable.
         /// </summary>
-        private static DataSet _dsSetting;
+        private DataSet _dsSetting;
 
         //Konstanten
         private const string _strDBSchema = "Torderel";
@@ -85,9 +82,8 @@ namespace De.Torderel.DALTEVO.Framework.Utils
         }
 
         /// <summary>
-        /// Disposes and nulls the static adapter and DataSet. Because they are shared, this also
-        /// takes them from every other instance, so a new instance must be created before loading
-        /// or saving again.
+        /// Disposes and nulls this instance's adapter and DataSet, so it cannot load or save
+        /// afterwards.
         /// </summary>
         protected virtual void Dispose(bool bCleanNative)
         {

@@ -53,6 +53,7 @@ namespace LAUD.Tests
                     Assert.Equal(1, form.Month.SelectedIndex);
                     Assert.True(form.Lug.Checked);
                     Assert.False(form.Lodas.Checked);
+                    new SettingsForms(db).Dispose();   // another form's settings, closed meanwhile
                     form.TxtName.Text = "Bert";
                     Assert.True(settings.SaveControlSettings(7, form.Controls).OpSucceeded);
                 }
