@@ -284,8 +284,12 @@ namespace De.Torderel.DALTEVO.Framework.LAUD
           {
             foreach (XElement condition in conds)
             {
-              String[] rcl = condition.Attribute("rcl").Value.Split(new char[] { ':' });
-              condition.Attribute("rcl").Value = lIndex.ToString() + ":" + rcl[1] + ":" + rcl[2];
+              // The English position, where given, moves to the line as the default one does.
+              foreach (XAttribute rclAttr in (from attr in condition.Attributes() where attr.Name == "rcl" || attr.Name == "rcl_en" select attr))
+              {
+                String[] rcl = rclAttr.Value.Split(new char[] { ':' });
+                rclAttr.Value = lIndex.ToString() + ":" + rcl[1] + ":" + rcl[2];
+              }
               // Because the attribute is changed in place, each pass appends to the name left by
               // the previous one, so c becomes c3, then c34, then c345. Conditions.Add throws if a
               // resulting name already exists in the set.
@@ -298,8 +302,11 @@ namespace De.Torderel.DALTEVO.Framework.LAUD
           {
             foreach (XElement valueMap in maps)
             {
-              String[] rcl = valueMap.Attribute("rcl").Value.Split(new char[] { ':' });
-              valueMap.Attribute("rcl").Value = lIndex.ToString() + ":" + rcl[1] + ":" + rcl[2];
+              foreach (XAttribute rclAttr in (from attr in valueMap.Attributes() where attr.Name == "rcl" || attr.Name == "rcl_en" select attr))
+              {
+                String[] rcl = rclAttr.Value.Split(new char[] { ':' });
+                rclAttr.Value = lIndex.ToString() + ":" + rcl[1] + ":" + rcl[2];
+              }
               // The cond reference grows in the same sequence as the condition names above (c3,
               // c34, c345), so the value map made for each line points to the condition made for
               // that line.

@@ -54,5 +54,24 @@ namespace LAUD.Tests
 
             Assert.Equal(expected, Rows(ds.Tables[0]));
         }
+
+        [Fact]
+        public void RepeatedLinesReadTheirOwnLineAtEnglishPositions()
+        {
+            string schema = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllText(schema, "<schema><section base='la' type='multiple_lines' line-begin='2' line-end='4'>" +
+                                          "<condition name='c' rcl='2:1:4' rcl_en='2:1:4' comp='isNum' val=''/>" +
+                                          "<value-map type='nb-kennz' name='nb' rcl='2:1:12' rcl_en='2:1:12' cond='c'/></section></schema>");
+                BNSchema.Init(schema, new CultureInfo("en"));
+                string[] lines = { "@A@", "1000 x a1", "2000 y b2", "Text z c3" };
+                Assert.Equal(new[] { "1", "2", null }, BNSchema.LAValueMaps.Select(vm => vm.Value(lines, BNSchema.LAConditions)));
+            }
+            finally
+            {
+                File.Delete(schema);
+            }
+        }
     }
 }
