@@ -40,13 +40,13 @@ namespace De.Torderel.DALTEVO.Framework.LAUD
             String val = null;
             // The text before the second-to-last separator is cut at its last blank. With
             // separator -, Nr 1234-56-789 becomes Nr 1234-56, then Nr 1234, then 1234. The line
-            // needs at least two separators and a blank before the number, and col and len are not
-            // used here.
-            if (lines[row].LastIndexOf(_sep) >= 0)
+            // needs at least two separators, else the result is null; without a blank the number
+            // runs from the line start. col and len are not used here.
+            if (lines[row].LastIndexOf(_sep) > lines[row].IndexOf(_sep))
             {
                 val = lines[row].Remove(lines[row].LastIndexOf(_sep));
                 val = val.Remove(val.LastIndexOf(_sep));
-                val = val.Substring(val.LastIndexOf(" "));
+                val = val.Substring(val.LastIndexOf(" ") + 1);
             }
             if (val == null)
                 return null;

@@ -30,6 +30,14 @@ namespace LAUD.Tests
         }
 
         [Theory]
+        [InlineData("12345/678/00001", "12345")]   // number at the line start
+        [InlineData("Nr 12345/678", null)]         // one separator only
+        public void BNrValueMapTakesTheNumberBeforeTheSecondToLastSeparator(string line, string expected)
+        {
+            Assert.Equal(expected, new BNrValueMap("bnr", "2:1:60", null, "/").Value(new[] { "@A@", line }, new Conditions()));
+        }
+
+        [Theory]
         [InlineData("3.000,00|  250,00", "3.250,00")]
         [InlineData("1.234,56-", "-1.234,56")]
         [InlineData("200,00-|200,00", null)]       // zero is no value
