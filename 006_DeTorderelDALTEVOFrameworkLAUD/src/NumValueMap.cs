@@ -1,7 +1,7 @@
 /*
  * Reads a number from a fixed page position, keeps only its digits and dots, and inserts a decimal
  * comma nk places from the right. The result is German-style number text, or null when the
- * condition is false or no digit or dot is found.
+ * condition is false or no digit is found.
  */
 using System.Text;
 using System.Linq;
@@ -45,7 +45,7 @@ namespace De.Torderel.DALTEVO.Framework.LAUD
             }
 
             string sRet = sb.ToString();
-            if (sRet.Length == 0) { return null; }
+            if (!sRet.Any(char.IsDigit)) { return null; }
             // Example with nk = 2: "1.234,56-" becomes "-1.23456", and the comma goes in at index
             // 6, giving "-1.234,56". A result shorter than nk is returned without a comma.
             if (sRet.Length < nk) { return sRet; }

@@ -65,7 +65,8 @@ namespace De.Torderel.DALTEVO.Framework.LAUD
                                 numStr.Append(ch);
                         }
                         String num = numStr.ToString();
-                        if (num.Length != 0)
+                        // A field without digits, such as a lone dash, adds nothing.
+                        if (num.Any(Char.IsDigit))
                         {
                             // With nk 2, the field 1.234,56- becomes -1.23456 and then -1.234,56.
                             // A result shorter than nk, such as 5, is added whole rather than as

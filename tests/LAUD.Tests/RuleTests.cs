@@ -42,11 +42,18 @@ namespace LAUD.Tests
         [InlineData("1.234,56-", "-1.234,56")]
         [InlineData("200,00-|200,00", null)]       // zero is no value
         [InlineData("|Text|5", "5,00")]            // shorter than nk: taken whole
+        [InlineData("3.000,00|   -|   .", "3.000,00")]   // a field without digits adds nothing
         public void SumValueMapAddsTheAmountsOfARowRange(string rows, string expected)
         {
             Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
             string[] lines = new[] { "@A@" }.Concat(rows.Split('|')).ToArray();
             Assert.Equal(expected, new SumValueMap("s", "2-4:1:12", null, 2).Value(lines, new Conditions()));
+        }
+
+        [Fact]
+        public void NumValueMapGivesNoNumberForAFieldWithoutDigits()
+        {
+            Assert.Null(new NumValueMap("n", "2:1:12", null, 2).Value(new[] { "@A@", "          -" }, new Conditions()));
         }
 
         [Theory]
