@@ -50,7 +50,8 @@ namespace De.Torderel.DALTEVO.Framework.LAUD
             // row is stepped through the range and GetText is called for each step, and row is set
             // back to its start value before every return. Example: with indicator *, text AB*
             // 0815, col2 1 and len2 4, the indicator sits at 2, so four characters from 4 are
-            // returned: 0815.
+            // returned: 0815. A value running past the end of the text gives null, as a field too
+            // short for it does above.
             int r = row;
             do
             {
@@ -61,7 +62,7 @@ namespace De.Torderel.DALTEVO.Framework.LAUD
                     if (ind >= 0)
                     {
                         row = r;
-                        return val.Substring(col2 + ind + 1, len2).TrimStart(new char[] { });
+                        return col2 + ind + 1 + len2 > val.Length ? null : val.Substring(col2 + ind + 1, len2).TrimStart(new char[] { });
                     }
                 }
                 row = row + 1;

@@ -50,6 +50,14 @@ namespace LAUD.Tests
             Assert.Equal(expected, new SumValueMap("s", "2-4:1:12", null, 2).Value(lines, new Conditions()));
         }
 
+        [Theory]
+        [InlineData("AB* 0815  ", "0815")]
+        [InlineData("ABCDE* 081", null)]       // indicator near the end of the field
+        public void ZusatzinfoMapReadsTheValueBehindTheIndicator(string line, string expected)
+        {
+            Assert.Equal(expected, new ZusatzinfoMap("z", "2:1:10", null, "1:2:4", "*").Value(new[] { "@A@", line + "     " }, new Conditions()));
+        }
+
         [Fact]
         public void NumValueMapGivesNoNumberForAFieldWithoutDigits()
         {
