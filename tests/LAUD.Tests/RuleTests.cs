@@ -30,15 +30,38 @@ namespace LAUD.Tests
         }
 
         [Theory]
+        [InlineData("12345/678/00001", "12345")]   // number at the line start
+        [InlineData("Nr 12345/678", null)]         // one separator only
+        public void BNrValueMapTakesTheNumberBeforeTheSecondToLastSeparator(string line, string expected)
+        {
+            Assert.Equal(expected, new BNrValueMap("bnr", "2:1:60", null, "/").Value(new[] { "@A@", line }, new Conditions()));
+        }
+
+        [Theory]
         [InlineData("3.000,00|  250,00", "3.250,00")]
         [InlineData("1.234,56-", "-1.234,56")]
         [InlineData("200,00-|200,00", null)]       // zero is no value
         [InlineData("|Text|5", "5,00")]            // shorter than nk: taken whole
+        [InlineData("3.000,00|   -|   .", "3.000,00")]   // a field without digits adds nothing
         public void SumValueMapAddsTheAmountsOfARowRange(string rows, string expected)
         {
             Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
             string[] lines = new[] { "@A@" }.Concat(rows.Split('|')).ToArray();
             Assert.Equal(expected, new SumValueMap("s", "2-4:1:12", null, 2).Value(lines, new Conditions()));
+        }
+
+        [Theory]
+        [InlineData("AB* 0815  ", "0815")]
+        [InlineData("ABCDE* 081", null)]       // indicator near the end of the field
+        public void ZusatzinfoMapReadsTheValueBehindTheIndicator(string line, string expected)
+        {
+            Assert.Equal(expected, new ZusatzinfoMap("z", "2:1:10", null, "1:2:4", "*").Value(new[] { "@A@", line + "     " }, new Conditions()));
+        }
+
+        [Fact]
+        public void NumValueMapGivesNoNumberForAFieldWithoutDigits()
+        {
+            Assert.Null(new NumValueMap("n", "2:1:12", null, 2).Value(new[] { "@A@", "          -" }, new Conditions()));
         }
 
         [Theory]
