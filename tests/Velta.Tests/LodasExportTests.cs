@@ -17,16 +17,21 @@ namespace Velta.Tests
         /// The LODAS request as MainForm starts it (one client, month marker 12024, recalculations
         /// asked for): the computing-centre stand-in answers from the sample bookings of 4711/101,
         /// the receiver program stores the answer, and the importer's wait ends with the answer in
-        /// u_daltevo_DatenLodas and "Query Complete".
+        /// u_daltevo_DatenLodas and "Query Complete", with or without a progress callback.
         /// </summary>
-        [Fact]
-        public void RequestedMonthArrivesInTheLodasTable()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void RequestedMonthArrivesInTheLodasTable(bool withProgress)
         {
             ComputingCentre.StepDelay = 200;
             List<string> messages = new List<string>();
             ManualResetEvent complete = new ManualResetEvent(false);
             RzCallManager manager = new RzCallManager();
-            manager.OnRzProgress = (sender, msg, hint) => { };
+            if (withProgress)
+            {
+                manager.OnRzProgress = (sender, msg, hint) => { };
+            }
             manager.OnRzQueryComplete = (sender, msg, hint) =>
             {
                 messages.Add(msg);

@@ -129,9 +129,13 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Helper.Rz
             }
 
             _habeSchonWillNichtMehr = true;
-            // Progress is reported as 100 before the polling thread is aborted.
-            OnRzProgress.Invoke(_progressWatcher, "", 100);
-            _progressWatcher.Abort();
+            // Progress is reported as 100 before the polling thread is aborted; both exist only
+            // when StartAbruf was given a progress callback.
+            if (OnRzProgress != null)
+            {
+                OnRzProgress.Invoke(_progressWatcher, "", 100);
+                _progressWatcher.Abort();
+            }
 
             _datenRzWrapper.RzFldMgr.StopFileSystemWatcher();
             // The column names are copied from the wrapper before SaveAbstract reads the response
