@@ -73,6 +73,30 @@ namespace Velta.Tests
         }
 
         /// <summary>
+        /// A LuG pair's billing status is read for the client number the pair list shows
+        /// (Mandant_ZMSD_Nr), also where the client's MDT_Nr is another number.
+        /// </summary>
+        [Fact]
+        public void LugBillingStatusOfTheListedClientNumber()
+        {
+            Common.LugDb.ExecuteStmt("UPDATE DATEV.k714 SET MDT_Nr = 7 WHERE Beraternr = 3000 AND Mandant_ZMSD_Nr = 42");
+            try
+            {
+                using (MainForm form = ShowMainForm())
+                {
+                    ChooseSystem(form, 1);
+                    ChoosePair(form, "3000/42");
+                    Assert.Equal(new DateTime(2024, 2, 1), ProgramFixture.Field<DateTimePicker>(form, "dateAbrechnung").MaxDate);
+                    Assert.True(ProgramFixture.Field<Button>(form, "btnDateienErstellen").Enabled);
+                }
+            }
+            finally
+            {
+                Common.LugDb.ExecuteStmt("UPDATE DATEV.k714 SET MDT_Nr = 42 WHERE Beraternr = 3000 AND Mandant_ZMSD_Nr = 42");
+            }
+        }
+
+        /// <summary>
         /// The folder chosen in the dialog is shown, saved in the user settings and shown again by
         /// the next window after the settings are read back from their file.
         /// </summary>

@@ -68,14 +68,15 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Data
             {
                 // Returns the month before the current billing date, or the month before the first
                 // month still to be billed when no current billing date is set; for example, a
-                // current billing date in March gives a value in February. Here the client is
-                // matched on MDT_Nr. When no k714/k947 pair matches, the table comes back empty.
+                // current billing date in March gives a value in February. The client is matched
+                // on Mandant_ZMSD_Nr, as in the pair list. When no k714/k947 pair matches, the
+                // table comes back empty.
                 using (var comGetAbrStand = new SqlCommand(@"SELECT
                                DATEADD(MONTH, -1, ISNULL(k947.M_AktAbrDatum, k947.M_ErsterAbzuschlMonat)) aktAbrMonat
                                  FROM datev.k714 AS k714
                                 , datev.k947 AS k947
                                 WHERE k714.MDTVerarbeitungsstand = k947.ownerid
-                                AND Beraternr = @Berater AND MDT_Nr = @Mandant ", _sqlCon))
+                                AND Beraternr = @Berater AND Mandant_ZMSD_Nr = @Mandant ", _sqlCon))
                 {
                     comGetAbrStand.Parameters.Add(new SqlParameter("@Berater", SqlDbType.Int) { Value = bnr });
                     comGetAbrStand.Parameters.Add(new SqlParameter("@Mandant", SqlDbType.Int) { Value = mnr });
