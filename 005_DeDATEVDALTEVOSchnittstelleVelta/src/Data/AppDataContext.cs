@@ -7,8 +7,7 @@
  * wage types and keep only positive amounts, while matching readers return the zero or negative
  * rows. Export rows are appended one at a time, and the Truncate methods empty the data and export
  * tables for all clients. Most failures are logged and rethrown as a plain Exception carrying the
- * table name and the original message; the per-employee and non-positive readers only log and
- * return what was read.
+ * table name and the original message.
  */
 using De.DATEV.DALTEVO.Schnittstelle_Veltalix.Helper.Db;
 using De.Torderel.DALTEVO.Framework.Utils;
@@ -567,9 +566,8 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Data
         /// </summary>
         public AppDataSet.LodasDataDataTable GetLocalBuBeDataPerPersNr(string pnr, int bnr, int mnr)
         {
-            // Unlike most readers here, a failure is only logged and not rethrown. The caller gets
-            // the table as far as it was filled, usually empty, and cannot tell a failure from an
-            // employee with no matching rows.
+            // A failure is logged and rethrown like in the other readers, so the caller does not
+            // take it for an employee with no matching rows.
             var tableLodas = new AppDataSet.LodasDataDataTable();
             try
             {
@@ -605,8 +603,8 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Data
             {
                 var error = "Fehler beim Einlesen der Buchungsbeleg-Daten aus der lokalen Tabelle 'u_daltevo_DatenLodas'." + Environment.NewLine + e.Message;
 
-                // No rethrow follows, so execution continues and returns the table.
                 LoggingService.Log(LogLevelEnum.Error, error);
+                throw new Exception(error);
             }
             return tableLodas;
         }
@@ -647,18 +645,17 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Data
                     var msg = "Folgende(r) Personalnummer(n) haben einen negativen oder keinen Betrag enthalten: " + Environment.NewLine;
                     foreach (AppDataSet.LodasDataRow row in tableLodas)
                     {
-                        msg += row + ", ";
+                        msg += row.PersNr + ", ";
                         LoggingService.Log(LogLevelEnum.Warn, msg);
                     }
                 }
             }
             catch (Exception e)
             {
-                // As in the per-employee reader, the failure is only logged, so the caller sees an
-                // error and an empty result alike.
                 var error = "Fehler beim Einlesen der Buchungsbeleg-Daten aus der lokalen Tabelle 'u_daltevo_DatenLodas'." + Environment.NewLine + e.Message;
 
                 LoggingService.Log(LogLevelEnum.Error, error);
+                throw new Exception(error);
             }
             return tableLodas;
         }
@@ -809,8 +806,8 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Data
         /// </summary>
         public AppDataSet.LugDataDataTable GetLocalLugDataPerPersNr(string pnr, int bnr, int mnr)
         {
-            // A failure is only logged, so the caller receives the table as far as it was filled,
-            // usually empty.
+            // A failure is logged and rethrown, so the caller does not take it for an employee
+            // with no matching rows.
             var tableLug = new AppDataSet.LugDataDataTable();
             try
             {
@@ -842,6 +839,7 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Data
                 var error = "Fehler beim Einlesen der LuG-Daten aus der lokalen Tabelle 'u_daltevo_GewaehlteLohnartenLuG'." + Environment.NewLine + e.Message;
 
                 LoggingService.Log(LogLevelEnum.Error, error);
+                throw new Exception(error);
             }
             return tableLug;
         }
@@ -853,7 +851,7 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Data
         {
             // The LuG counterpart of GetNegOrNullBuBeData returns rows of selected wage types with
             // zero or negative Betrag, but it writes no warning. Rows with a NULL Betrag are
-            // excluded, and a failure is only logged before the table is returned.
+            // excluded, and a failure is logged and rethrown.
             var tableLug = new AppDataSet.LugDataDataTable();
             try
             {
@@ -880,6 +878,7 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Data
                 var error = "Fehler beim Einlesen der LuG-Daten aus der lokalen Tabelle 'u_daltevo_GewaehlteLohnartenLuG'." + Environment.NewLine + e.Message;
 
                 LoggingService.Log(LogLevelEnum.Error, error);
+                throw new Exception(error);
             }
             return tableLug;
         }
