@@ -7,6 +7,7 @@ using System.Text;
 using ClosedXML.Excel;
 using De.DATEV.DALTEVO.Schnittstelle_Veltalix.Business;
 using De.DATEV.DALTEVO.Schnittstelle_Veltalix.Data;
+using De.DATEV.DALTEVO.Schnittstelle_Veltalix.Helper.Db;
 using Xunit;
 
 namespace Velta.Tests
@@ -161,6 +162,26 @@ namespace Velta.Tests
             DataRow row = Generate(sammelLieferung, out bool _, out bool _, Booking(7, "m", "Ben", "Alt", 10m, 1000)).Rows[0];
 
             Assert.Equal(address, String.Join("|", row["Adresszeile1"], row["Adresszeile2"], row["PLZ"], row["Ort"]));
+        }
+
+        /// <summary>Emptying the LuG work table, as the import does before its bulk copy, reports success.</summary>
+        [Fact]
+        public void EmptyingTheWorkTableReportsSuccess()
+        {
+            Assert.True(SqlUtilities.TruncateTable(Common.AppWorkDb.Connection.Connection, "[DATEV].[u_daltevo_DatenLuG]"));
+        }
+
+        /// <summary>A query without parameters fills a table inside the connection's pending transaction.</summary>
+        [Fact]
+        public void FillInsideAPendingTransaction()
+        {
+            var connection = Common.AppWorkDb.Connection.Connection;
+            using (var transaction = connection.BeginTransaction())
+            {
+                DataTable table = new DataTable();
+                SqlUtilities.FillDataTable(connection, table, "SELECT Lohnart FROM [DATEV].[u_daltevo_GewaehlteLohnartenLuG]", null, true, transaction);
+                Assert.Equal("Lohnart", table.Columns[0].ColumnName);
+            }
         }
     }
 }

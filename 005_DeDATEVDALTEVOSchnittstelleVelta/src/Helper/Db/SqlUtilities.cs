@@ -87,6 +87,11 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Helper.Db
                 SqlCommand cd = new SqlCommand() { Connection = sqlConnection, CommandText = selectQuery };
                 using (cd)
                 {
+                    if (transaction != null)
+                    {
+                        cd.Transaction = transaction;
+                    }
+
                     // A parameter is added only if its name occurs as a substring of the query
                     // text. For example, "@Id" in "WHERE Id = @Id" is added. Parameters that do
                     // not appear are skipped silently, without an error.
@@ -96,11 +101,6 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Helper.Db
                         {
                             if (selectQuery.Contains(sp.ParameterName))
                             {
-                                if (transaction != null)
-                                {
-                                    cd.Transaction = transaction;
-                                }
-
                                 cd.Parameters.Add(sp);
                             }
                         }
@@ -268,7 +268,8 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Helper.Db
                     result = command.ExecuteNonQuery();
                 }
 
-                return result > 0;
+                // TRUNCATE reports -1 rows affected; a failure throws instead.
+                return result == -1;
             }
             catch (SqlException se)
             {
