@@ -95,11 +95,13 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Helper.Rz
                     throw new Exception("Für den abgerufenen Zeitraum bzw. Berater/Mandanten wurden keine Daten im Rechnungszentrum gefunden.");
                 }
 
-                SqlBulkCopy b = new SqlBulkCopy(Common.AppWorkDb.Connection.Connection);
-                b.DestinationTableName = "[DATEV].[u_daltevo_DatenLodas]";
-                // All tables go to the same destination, with columns matched by position, which
-                // is the SqlBulkCopy default.
-                b.WriteToServer(table);
+                using (SqlBulkCopy b = new SqlBulkCopy(Common.AppWorkDb.Connection.Connection))
+                {
+                    b.DestinationTableName = "[DATEV].[u_daltevo_DatenLodas]";
+                    // All tables go to the same destination, with columns matched by position,
+                    // which is the SqlBulkCopy default.
+                    b.WriteToServer(table);
+                }
             }
         }
     }
