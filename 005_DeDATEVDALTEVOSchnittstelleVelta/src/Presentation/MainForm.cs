@@ -336,17 +336,19 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Presentation
          if ((e.State & DrawItemState.Selected) == DrawItemState.Selected)
          {
             // Selected item
-            e.Graphics.FillRectangle(new SolidBrush(datevColor), e.Bounds);
+            using (SolidBrush brush = new SolidBrush(datevColor))
+               e.Graphics.FillRectangle(brush, e.Bounds);
          }
          else if((combo != null) && (combo.Enabled))
          {
             // Unselected enabled item
-            e.Graphics.FillRectangle(new SolidBrush(combo.BackColor), e.Bounds);
+            using (SolidBrush brush = new SolidBrush(combo.BackColor))
+               e.Graphics.FillRectangle(brush, e.Bounds);
          }
          else
          { 
             // Unselected disabled item
-            e.Graphics.FillRectangle(new SolidBrush(SystemColors.Control), e.Bounds);
+            e.Graphics.FillRectangle(SystemBrushes.Control, e.Bounds);
          }
 
          // Every item is cast to KeyValuePair<int, string>, so the combo must only ever hold such
@@ -354,12 +356,13 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Presentation
          if (combo.Enabled)
          {
             // Draw the item in forecolor
-            e.Graphics.DrawString(((KeyValuePair<int, string>)combo.Items[e.Index]).Value, e.Font, new SolidBrush(combo.ForeColor), new Point(e.Bounds.X, e.Bounds.Y));
+            using (SolidBrush brush = new SolidBrush(combo.ForeColor))
+               e.Graphics.DrawString(((KeyValuePair<int, string>)combo.Items[e.Index]).Value, e.Font, brush, new Point(e.Bounds.X, e.Bounds.Y));
          }
          else
          {
             // Draw the item in gray
-            e.Graphics.DrawString(((KeyValuePair<int, string>)combo.Items[e.Index]).Value, e.Font, new SolidBrush(Color.DimGray), new Point(e.Bounds.X, e.Bounds.Y));
+            e.Graphics.DrawString(((KeyValuePair<int, string>)combo.Items[e.Index]).Value, e.Font, Brushes.DimGray, new Point(e.Bounds.X, e.Bounds.Y));
          }
 
          e.DrawFocusRectangle();
@@ -378,7 +381,8 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Presentation
          Single progressRatio = (Single)(_progressValue - _progressMinimum) / (_progressMaximum - _progressMinimum);
          Int32 progressRight = (Int32)(progressRatio * this.picProgress.ClientSize.Width);
 
-         e.Graphics.FillRectangle(new SolidBrush(datevColor), 0, 0, progressRight, this.picProgress.ClientSize.Height);
+         using (SolidBrush brush = new SolidBrush(datevColor))
+            e.Graphics.FillRectangle(brush, 0, 0, progressRight, this.picProgress.ClientSize.Height);
          e.Graphics.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAliasGridFit;
 
          using (StringFormat stringFormat = new StringFormat
@@ -394,8 +398,8 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Presentation
             {
                caption = String.Format("Übertragung Rechenzentrum: {0} %", percent);
             }
-            Font font = new Font("Segoe UI", 9F, FontStyle.Italic);
-            e.Graphics.DrawString(caption, font, Brushes.Black, this.picProgress.ClientRectangle, stringFormat);
+            using (Font font = new Font("Segoe UI", 9F, FontStyle.Italic))
+               e.Graphics.DrawString(caption, font, Brushes.Black, this.picProgress.ClientRectangle, stringFormat);
          }
       }
 
@@ -477,6 +481,7 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Presentation
 
          // Open the form modal
          settings.ShowDialog();
+         settings.Dispose();
       }
 
       /// <summary>
@@ -926,6 +931,7 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Presentation
       {
          InfoForm infoForm = new InfoForm();
          infoForm.ShowDialog();
+         infoForm.Dispose();
       }
 
       private void anleitungToolStripMenuItem_Click(object sender, EventArgs e)

@@ -465,10 +465,10 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Presentation
             {
                 e.DrawBackground();
                 Graphics g = e.Graphics;
-                System.Drawing.Brush _foregroundColor = ((e.State & DrawItemState.Selected) == DrawItemState.Selected) ? new SolidBrush(torderelColor) : new SolidBrush(e.BackColor);
-                g.FillRectangle(_foregroundColor, e.Bounds);
+                using (System.Drawing.Brush _foregroundColor = ((e.State & DrawItemState.Selected) == DrawItemState.Selected) ? new SolidBrush(torderelColor) : new SolidBrush(e.BackColor))
+                    g.FillRectangle(_foregroundColor, e.Bounds);
 
-                e.Graphics.DrawString(((KeyValuePair<int, string>)this.listVerfuegbareLA.Items[e.Index]).Value, e.Font, new SolidBrush(Color.Black), e.Bounds, StringFormat.GenericDefault);
+                e.Graphics.DrawString(((KeyValuePair<int, string>)this.listVerfuegbareLA.Items[e.Index]).Value, e.Font, Brushes.Black, e.Bounds, StringFormat.GenericDefault);
                 e.DrawFocusRectangle();
             }
             catch (Exception)
@@ -485,10 +485,10 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Presentation
             {
                 e.DrawBackground();
                 Graphics g = e.Graphics;
-                System.Drawing.Brush _foregroundColor = ((e.State & DrawItemState.Selected) == DrawItemState.Selected) ? new SolidBrush(torderelColor) : new SolidBrush(e.BackColor);
-                g.FillRectangle(_foregroundColor, e.Bounds);
+                using (System.Drawing.Brush _foregroundColor = ((e.State & DrawItemState.Selected) == DrawItemState.Selected) ? new SolidBrush(torderelColor) : new SolidBrush(e.BackColor))
+                    g.FillRectangle(_foregroundColor, e.Bounds);
 
-                e.Graphics.DrawString(((KeyValuePair<int, string>)this.listBerueckLA.Items[e.Index]).Value, e.Font, new SolidBrush(Color.Black), e.Bounds, StringFormat.GenericDefault);
+                e.Graphics.DrawString(((KeyValuePair<int, string>)this.listBerueckLA.Items[e.Index]).Value, e.Font, Brushes.Black, e.Bounds, StringFormat.GenericDefault);
                 e.DrawFocusRectangle();
             }
             catch (Exception)
