@@ -8,6 +8,7 @@ using ClosedXML.Excel;
 using De.DATEV.DALTEVO.Schnittstelle_Veltalix.Business;
 using De.DATEV.DALTEVO.Schnittstelle_Veltalix.Data;
 using De.DATEV.DALTEVO.Schnittstelle_Veltalix.Helper;
+using De.DATEV.DALTEVO.Schnittstelle_Veltalix.Helper.Db;
 using Xunit;
 
 namespace Velta.Tests
@@ -191,6 +192,26 @@ namespace Velta.Tests
                 Assert.Equal("B4 B5", String.Join(" ", cells.Where(c => c.Style.NumberFormat.Format == "0.00").Select(c => c.Address)));
             }
             Assert.Equal("Sheet1 Zwei", String.Join(" ", ExcelDriver.GetSheetsDataSet(path, ExcelDriver.GetSheetNames(path)).Tables.Cast<DataTable>().Select(t => t.TableName)));
+        }
+
+        /// <summary>Emptying the LuG work table, as the import does before its bulk copy, reports success.</summary>
+        [Fact]
+        public void EmptyingTheWorkTableReportsSuccess()
+        {
+            Assert.True(SqlUtilities.TruncateTable(Common.AppWorkDb.Connection.Connection, "[DATEV].[u_daltevo_DatenLuG]"));
+        }
+
+        /// <summary>A query without parameters fills a table inside the connection's pending transaction.</summary>
+        [Fact]
+        public void FillInsideAPendingTransaction()
+        {
+            var connection = Common.AppWorkDb.Connection.Connection;
+            using (var transaction = connection.BeginTransaction())
+            {
+                DataTable table = new DataTable();
+                SqlUtilities.FillDataTable(connection, table, "SELECT Lohnart FROM [DATEV].[u_daltevo_GewaehlteLohnartenLuG]", null, true, transaction);
+                Assert.Equal("Lohnart", table.Columns[0].ColumnName);
+            }
         }
     }
 }
