@@ -1267,7 +1267,6 @@ namespace De.Torderel.DALTEVO.Framework.RZ
                 using (StreamReader readStream = new StreamReader(new MemoryStream(rawData), _encWin1252))
                 {
                     strData = readStream.ReadToEnd();
-                    // _chFirstSep keeps the value set by the last three-argument SaveData call.
                     if (!strData.Contains(_chFirstSep))
                     {
                         throw new DatenRZException("Daten haben fehlerhaftes Format!");
@@ -1527,16 +1526,16 @@ namespace De.Torderel.DALTEVO.Framework.RZ
 
             Result result = new Result(false, string.Empty);
 
-            // The choice is stored in the static DatenRZAbstract._chFirstSep before the try. It
-            // therefore also stays in effect for later calls of the other SaveData overloads,
-            // which read that field without setting it.
+            // The choice is kept in a local before the try, so the static DatenRZAbstract._chFirstSep
+            // that the other SaveData overloads read stays unchanged.
+            char chFirstSep;
             if (bUseBUH1Separator)
             {
-                DatenRZAbstract._chFirstSep = '\u0018';      // _cancel
+                chFirstSep = '\u0018';      // _cancel
             }
             else
             {
-                DatenRZAbstract._chFirstSep = '?';
+                chFirstSep = '?';
             }
             
 
@@ -1567,7 +1566,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
                 using (StreamReader readStream = new StreamReader(new MemoryStream(rawData), _encWin1252))
                 {
                     strData = readStream.ReadToEnd();
-                    if (!strData.Contains(_chFirstSep))
+                    if (!strData.Contains(chFirstSep))
                     {
                         throw new DatenRZException("Daten haben fehlerhaftes Format!");
                     }
@@ -1599,7 +1598,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
                 //strData wird am Anfang der While-Schleife nicht geändert! Es wird ein Trennzeichen benutzt, der händisch ersetzt wird
                 while (myChunk.Remaining > 0)
                 {
-                    string strTemp = myChunk.Get(DatenRZAbstract._chFirstSep);
+                    string strTemp = myChunk.Get(chFirstSep);
 
                     //Überprüft, ob der übernommene Chunk das KZF/Werte-Trennzeichen enthällt
                     if (strTemp.Contains('ý'))

@@ -135,6 +135,17 @@ namespace FV.Tests
         }
 
         [Fact]
+        public void MaliAnswerAfterABuh1AnswerIsRead()
+        {
+            TestRequest.NewRoot();
+            TestStore store = new TestStore();
+            Assert.True(store.SaveData(TestStore.Answer('\u0018', "PNRÿ1"), true, true).OpSucceeded);
+            Result result = store.SaveData(TestStore.Answer('?', "PNRÿ2úNAMEÿBernd"));
+            Assert.True(result.OpSucceeded, result.ErrMsg);
+            Assert.Equal(new[] { new object[] { 2, "Bernd" } }, store.Rows("PersNr, Name"));
+        }
+
+        [Fact]
         public void BpcnAnswerPairsKzfsWithValues()
         {
             TestRequest.NewRoot();
