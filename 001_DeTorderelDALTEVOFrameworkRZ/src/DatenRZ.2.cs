@@ -1789,7 +1789,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
                 }
 
                 // BUH1 only: the columns configured for the identifiers DDA1000190 and DDA1000210
-                // take the first row's value in every row. If either code is missing from the
+                // take the first new row's value in every new row. If either code is missing from the
                 // identifier table, the lookup throws and nothing is written.
                 if (bUseBUH1Separator)
                 {
@@ -1801,10 +1801,14 @@ namespace De.Torderel.DALTEVO.Framework.RZ
                     string strTemp2 = null;
 
                     // The ?? keeps the first row's value; a DBNull there becomes an empty string
-                    // through ToString and is copied as such. Without bDeleteTable, the row loaded
-                    // by SELECT TOP(1) comes first, so its values are the ones copied.
+                    // through ToString and is copied as such. Without bDeleteTable, the stored row
+                    // loaded by SELECT TOP(1) is passed over, so the first new row's values are copied.
                     foreach (DataRow dr in _dsData.Tables[TableName].Rows)
                     {
+                        if (dr.RowState != DataRowState.Added)
+                        {
+                            continue;
+                        }
                         strTemp1 = strTemp1 ?? dr[strValue1].ToString();
                         strTemp2 = strTemp2 ?? dr[strValue2].ToString();
 

@@ -128,9 +128,9 @@ namespace FV.Tests
             TestStore store = new TestStore();
             Result result = store.SaveData(TestStore.Answer('\u0018', "PNRÿ1úDDA1000190ÿMusterbau GmbHúDDA1000210ÿ022024", "PNRÿ2"), true, true);
             Assert.True(result.OpSucceeded, result.ErrMsg);
-            // kept rows: the stored first row's values go into the new rows, the stored row is updated
-            Assert.True(store.SaveData(TestStore.Answer('\u0018', "PNRÿ3úDDA1000210ÿ032024"), false, true).OpSucceeded);
-            Assert.Equal(new[] { new object[] { 1, "Musterbau GmbH", "022024" }, new object[] { 2, "Musterbau GmbH", "022024" }, new object[] { 3, "Musterbau GmbH", "022024" } },
+            // kept rows: the new answer's first record's values go into its rows only, the stored rows stay
+            Assert.True(store.SaveData(TestStore.Answer('\u0018', "PNRÿ3úDDA1000190ÿBau AGúDDA1000210ÿ032024", "PNRÿ4"), false, true).OpSucceeded);
+            Assert.Equal(new[] { new object[] { 1, "Musterbau GmbH", "022024" }, new object[] { 2, "Musterbau GmbH", "022024" }, new object[] { 3, "Bau AG", "032024" }, new object[] { 4, "Bau AG", "032024" } },
                 store.Rows("PersNr, Firma, Monat"));
         }
 
