@@ -516,9 +516,8 @@ namespace De.Torderel.DALTEVO.Framework.RZ.QueryXml
                                 FROM         TORDEREL.u_ua_MetaFormat INNER JOIN
                                                       TORDEREL.u_ua_Datatype ON TORDEREL.u_ua_MetaFormat.DatatypeId = TORDEREL.u_ua_Datatype.DatatypeId";
 
-                 string connectionString = string.Format("Data Source={0}; Initial Catalog={1}; User Id={2}; Password={3}",
-                              dataSource, initialCatalog,
-                              "sa", "YOUR_PASSWORD");
+                 string connectionString = string.Format("Data Source={0}; Initial Catalog={1}; Integrated Security=True",
+                              dataSource, initialCatalog);
 
                  SqlConnection sql_connection = new SqlConnection(connectionString);
                  sql_connection.Open();
