@@ -519,14 +519,14 @@ namespace De.Torderel.DALTEVO.Framework.RZ.QueryXml
                  string connectionString = string.Format("Data Source={0}; Initial Catalog={1}; Integrated Security=True",
                               dataSource, initialCatalog);
 
-                 SqlConnection sql_connection = new SqlConnection(connectionString);
+                 using SqlConnection sql_connection = new SqlConnection(connectionString);
                  sql_connection.Open();
 
                  SqlCommand cmd = new SqlCommand(sourceSql, sql_connection);
 
                  // CloseConnection ties the connection to the reader, so closing the reader also
                  // closes the connection.
-                 SqlDataReader rdr = cmd.ExecuteReader(CommandBehavior.CloseConnection);
+                 using SqlDataReader rdr = cmd.ExecuteReader(CommandBehavior.CloseConnection);
 
                  DataTable dataTable = new DataTable("DalyFormatMapping");
                  dataTable.Load(rdr);
