@@ -426,6 +426,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
                 LoggingService.Log(
                     LogLevelEnum.ERROR,
                     "PopulateResponseDataTable failed : " + ex.Message);
+                bRet = false;
             }
 
             return bRet;

@@ -3,6 +3,7 @@ using System.Data;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text;
 using Datev.CC.Interfaces;
 using Datev.Framework.WorkItemModel;
 using De.Torderel.DALTEVO.Framework.RZ;
@@ -141,6 +142,34 @@ namespace FV.Tests
             Assert.Equal(new[] { "_ABR_INTERVAL", "PersNr", "Lohnart", "Betrag", "Vorname", "bnr", "mnr" }, _f.Answer.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
             Assert.Equal(9, _f.Answer.Rows.Count);
             Assert.Equal(new object[] { "012024", 1m, 1000m, 2250m, "Anna", 4711, 101 }, _f.Answer.Rows[0].ItemArray);
+        }
+
+        /// <summary>
+        /// One record stored under a new key (no amount: nothing stored), read into the request's order.
+        /// </summary>
+        [Theory]
+        [InlineData(null, null, false, null)]
+        public void StoredRecordIsReadIntoTheOrdersTable(string betrag, string vorname, bool read, string readVorname)
+        {
+            string key = Guid.NewGuid().ToString("N");
+            if (betrag != null)
+            {
+                DataTable seed = new DataTable();
+                seed.Columns.Add("orderKey", typeof(string));
+                seed.Columns.Add("raw_bytes", typeof(byte[]));
+                seed.Columns.Add("time_stamp", typeof(DateTime));
+                seed.Rows.Add(key, Encoding.GetEncoding("iso-8859-1").GetBytes(string.Join("\u00A0", "DALM", "VNR=0400", "BNR=4711", "MNR=101", "MON=012024-012024", "NBW=N",
+                    "20240201", "120000", "ANZ=1", "012024", "SBPNR", "1", "SBLA", "1000", "SBBETR", betrag, "SBVORN", vorname, "")), DateTime.Now);
+                Assert.True(TestRequest.WorkDb().InsertRows("rz_raw_data", "DATEV", seed).OpSucceeded);
+            }
+            RzFolderMgr mgr = new RzFolderMgr();
+            Assert.True(mgr.InitRzFolder(_f.RequestFile));
+            RzOrder order = mgr.CurrentRzFolder.Orders["BuBe"];
+            Assert.Equal(read, order.PopulateResponseDataTable(TestRequest.Component, mgr.DtCreationStyle, key, "DALM"));
+            if (read)
+            {
+                Assert.Equal(readVorname, order.ResponseData.Rows[0]["Vorname"]);
+            }
         }
 
         [Fact]
