@@ -257,9 +257,8 @@ namespace De.Torderel.DALTEVO.Framework.RZ
             }
             catch (Exception ex)
             {
-                // Any exception from reading, mapping or a missing field name ends the import
-                // here. Per-row conversion errors do not reach this point, because AddDataRow
-                // catches them itself.
+                // Any exception from reading, mapping, a missing field name or a row's
+                // conversion ends the import here.
                 LoggingService.Log(LogLevelEnum.NoLog, "Import failed : " + ex.Message);
                 return false;
             }
@@ -398,7 +397,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
         /// <summary>
         /// Builds one row by taking, for column i, the entry at position orderByDataTableColumns[i]
         /// and converting it by the field's ClrType. Any exception, such as an unparsable number or
-        /// a record too short for a position, drops only this row after logging it.
+        /// a record too short for a position, is logged and passed on to Import.
         /// </summary>
         private void AddDataRow(DataTable dt, List<int> orderByDataTableColumns, List<string> record, Dictionary<int, RzField> dictChunkIdxToRzField)
         {
@@ -460,7 +459,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
                         else
                         {
                             // Parsed with the current culture's date formats, so an unparsable
-                            // date throws and drops the row.
+                            // date throws and ends the import.
                             dataRow[i] = Convert.ToDateTime(strVal);
                         }
                     }
@@ -470,9 +469,9 @@ namespace De.Torderel.DALTEVO.Framework.RZ
             }
             catch (Exception ex)
             {
-                // The failure is logged and swallowed, so the caller keeps reading later records
-                // and Import can still return true.
-                LoggingService.Log(LogLevelEnum.NoLog, "AddDataRow failed : " + ex.Message);
+                // The failure is logged and passed on, so Import stops and returns false.
+                LoggingService.Log(LogLevelEnum.ERROR, "AddDataRow failed : " + ex.Message);
+                throw;
             }
         }
     
@@ -545,7 +544,8 @@ namespace De.Torderel.DALTEVO.Framework.RZ
             }
             catch (Exception ex)
             {
-                LoggingService.Log(LogLevelEnum.NoLog, "AddDataRow failed : " + ex.Message);
+                LoggingService.Log(LogLevelEnum.ERROR, "AddDataRow failed : " + ex.Message);
+                throw;
             }
         }
 
