@@ -1,7 +1,7 @@
 /*
  * Loads the newest stored raw response for an order key from the database and parses it into rows
  * of a caller-supplied DataTable whose columns must already exist. The bytes are decoded as
- * ISO-8859-1, and then read one character at a time. Unless the basis info is BPCN or BPC2, a
+ * Windows-1252, and then read one character at a time. Unless the basis info is BPCN or BPC2, a
  * fixed number of delimiter-separated header fields is skipped first. The first record fixes which
  * record entry feeds which table column, and every record after it is read by those same
  * positions. Consultant and client columns are added afterwards if the table lacks them.
@@ -25,10 +25,10 @@ namespace De.Torderel.DALTEVO.Framework.RZ
     {
         private bool _deleteResponseFile = true;
         /// <summary>
-        /// ISO-8859-1 maps every byte to exactly one character, so the character positions counted
+        /// Windows-1252 maps every byte to exactly one character, so the character positions counted
         /// while parsing equal byte offsets in the raw data.
         /// </summary>
-        private Encoding _encWin1252 = Encoding.GetEncoding("iso-8859-1");
+        private Encoding _encWin1252 = Encoding.GetEncoding("windows-1252");
 
         public FvImportAdapter()
         {
@@ -51,14 +51,14 @@ namespace De.Torderel.DALTEVO.Framework.RZ
 
         /// <summary>
         /// Returns the raw bytes of the newest stored response for the key, after a decode and
-        /// re-encode round trip through ISO-8859-1 that replaces the literal token below with the
+        /// re-encode round trip through Windows-1252 that replaces the literal token below with the
         /// euro sign.
         /// </summary>
         public Byte[] GetRawData(SqlConnection sqlConn, string fqResponseDBKey)
         {
             byte[] blob_bytes = LasseLesen(fqResponseDBKey, sqlConn);
 
-            Encoding Win1252 = Encoding.GetEncoding("iso-8859-1");
+            Encoding Win1252 = Encoding.GetEncoding("windows-1252");
             string tempString = Win1252.GetString(blob_bytes);
             // The search is a plain case-sensitive text replacement over the whole response, so
             // every occurrence of the token is affected, including occurrences inside field

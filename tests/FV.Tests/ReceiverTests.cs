@@ -148,6 +148,7 @@ namespace FV.Tests
         /// One record stored under a new key (no amount: nothing stored), read into the request's order.
         /// </summary>
         [Theory]
+        [InlineData("2250", "50&x20AC-Gutschein", true, "50€-Gutschein")]
         [InlineData("k.A.", "Anna", false, null)]
         [InlineData(null, null, false, null)]
         public void StoredRecordIsReadIntoTheOrdersTable(string betrag, string vorname, bool read, string readVorname)
