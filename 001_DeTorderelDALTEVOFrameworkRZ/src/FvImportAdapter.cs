@@ -123,6 +123,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
                         br.Write(outbyte, 0, (int)retval);
                         br.Flush();
                     }
+                    dr.Close();
                     br.Close();
                     writestream.Close();
 

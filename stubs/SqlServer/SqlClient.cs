@@ -11,7 +11,8 @@
  * SqlClient the code relies on: one transaction at a time, a command on a connection with a
  * pending transaction must carry it, Dispose without Commit rolls back, a parameter belongs to one
  * collection at a time, CommandBehavior.CloseConnection, Fill opens and closes a closed
- * connection, TRUNCATE returns -1, SqlBulkCopy maps columns by ordinal.
+ * connection, TRUNCATE returns -1, SqlBulkCopy maps columns by ordinal, a connection runs no
+ * command while a reader of it is open.
  */
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -31,6 +32,7 @@ namespace System.Data.SqlClient
     {
         internal SqliteConnection Sqlite;
         internal SqlTransaction Transaction;
+        internal SqlDataReader Reader;
 
         public SqlConnection(string connectionString) { ConnectionString = connectionString; }
 
@@ -73,6 +75,7 @@ namespace System.Data.SqlClient
             Transaction?.Dispose();
             Sqlite?.Dispose();
             Sqlite = null;
+            Reader = null;
         }
 
         public void Dispose() => Close();
@@ -185,6 +188,8 @@ namespace System.Data.SqlClient
         {
             if (Connection == null || Connection.State != ConnectionState.Open)
                 throw new InvalidOperationException("The command requires an open and available Connection.");
+            if (Connection.Reader != null && !Connection.Reader.IsClosed)
+                throw new InvalidOperationException("There is already an open DataReader associated with this Command which must be closed first.");
             if (Connection.Transaction != Transaction)
                 throw new InvalidOperationException("The command must carry the pending local transaction of its connection.");
             if (CommandType == CommandType.StoredProcedure)
@@ -245,7 +250,7 @@ namespace System.Data.SqlClient
             {
                 throw new SqlException(ex.Message, ex);
             }
-            return new SqlDataReader(table.CreateDataReader(), (behavior & CommandBehavior.CloseConnection) != 0 ? Connection : null);
+            return Connection.Reader = new SqlDataReader(table.CreateDataReader(), (behavior & CommandBehavior.CloseConnection) != 0 ? Connection : null);
         }
     }
 

@@ -175,6 +175,15 @@ namespace FV.Tests
         }
 
         [Fact]
+        public void StoredAnswerIsReadTwiceOnOneConnection()
+        {
+            var connection = TestRequest.WorkDb().Connection.Connection;
+            string key = _f.Request.RzFldMgr.CurrentRzFolder.Orders["BuBe"].FqResponseFilename;
+            FvImportAdapter adapter = new FvImportAdapter();
+            Assert.Equal(adapter.GetRawData(connection, key), adapter.GetRawData(connection, key));
+        }
+
+        [Fact]
         public void ReceiverStartedAgainPurgesRowsAMonthOld()
         {
             DataTable seed = new DataTable();
