@@ -186,6 +186,7 @@ namespace De.Torderel.DALTEVO.Framework.FV
                 bw.Close();
                 ms.Close();
             }
+            reader.Close();
             return ms.ToArray();
         }
 
