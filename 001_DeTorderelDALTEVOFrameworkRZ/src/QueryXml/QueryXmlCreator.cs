@@ -516,18 +516,17 @@ namespace De.Torderel.DALTEVO.Framework.RZ.QueryXml
                                 FROM         TORDEREL.u_ua_MetaFormat INNER JOIN
                                                       TORDEREL.u_ua_Datatype ON TORDEREL.u_ua_MetaFormat.DatatypeId = TORDEREL.u_ua_Datatype.DatatypeId";
 
-                 string connectionString = string.Format("Data Source={0}; Initial Catalog={1}; User Id={2}; Password={3}",
-                              dataSource, initialCatalog,
-                              "sa", "YOUR_PASSWORD");
+                 string connectionString = string.Format("Data Source={0}; Initial Catalog={1}; Integrated Security=True",
+                              dataSource, initialCatalog);
 
-                 SqlConnection sql_connection = new SqlConnection(connectionString);
+                 using SqlConnection sql_connection = new SqlConnection(connectionString);
                  sql_connection.Open();
 
                  SqlCommand cmd = new SqlCommand(sourceSql, sql_connection);
 
                  // CloseConnection ties the connection to the reader, so closing the reader also
                  // closes the connection.
-                 SqlDataReader rdr = cmd.ExecuteReader(CommandBehavior.CloseConnection);
+                 using SqlDataReader rdr = cmd.ExecuteReader(CommandBehavior.CloseConnection);
 
                  DataTable dataTable = new DataTable("DalyFormatMapping");
                  dataTable.Load(rdr);
