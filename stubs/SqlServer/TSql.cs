@@ -11,9 +11,7 @@
  *  - DATEADD(MONTH, …) -> DATEADD('MONTH', …) (months only: what the code adds); CAST(x AS datetime|date|smalldatetime|datetime2)
  *    -> TSQL_DATETIME(x) (reads yyyyMMdd, as SQL Server does, instead of SQLite's integer);
  *  - '+' next to a string literal or an IFNULL/COALESCE(…, '<literal>') -> '||';
- *  - sys.tables -> the tables of the file with object_id = the lower-case name, OBJECT_ID(…) -> the same;
- *  - a string literal that is exactly a current-culture "G" date-time -> 'yyyy-MM-dd HH:mm:ss',
- *    the form DATETIME values are stored in.
+ *  - sys.tables -> the tables of the file with object_id = the lower-case name, OBJECT_ID(…) -> the same.
  * Functions: STR, SPACE, DATEADD, TSQL_DATETIME, OBJECT_ID (the LuG database's own ones are in
  * LugFunctions.cs).
  */
@@ -127,10 +125,8 @@ namespace System.Data.SqlClient
                     t.RemoveRange(i, close - i + 1);
                     t.Insert(i, " ");
                 }
-                else if (w.StartsWith("'"))
-                    t[i] = DateLiteral(w);
                 else if (w.Length > 1 && (w[0] == 'N' || w[0] == 'n') && w[1] == '\'')
-                    t[i] = DateLiteral(w.Substring(1));
+                    t[i] = w.Substring(1);
                 else if ((char.IsLetter(w[0]) || w[0] == '_') && w.Contains('#'))
                     t[i] = "[" + w + "]";
                 else if (Is(w, "ISNULL") && Next(t, i) is int p1 && t[p1] == "(")
@@ -212,12 +208,6 @@ namespace System.Data.SqlClient
             if (open < 0 || !(Prev(t, open) is int fn) || !(Is(t[fn], "IFNULL") || Is(t[fn], "ISNULL") || Is(t[fn], "COALESCE")))
                 return false;
             return Prev(t, Close(t, open)) is int last && t[last].StartsWith("'");
-        }
-
-        private static string DateLiteral(string literal)
-        {
-            DateTime d;
-            return DateTime.TryParseExact(literal.Trim('\''), "G", CultureInfo.CurrentCulture, DateTimeStyles.None, out d) ? "'" + d.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) + "'" : literal;
         }
 
         internal static DateTime? ToDate(object value)
