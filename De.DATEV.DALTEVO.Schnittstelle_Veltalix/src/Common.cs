@@ -127,7 +127,7 @@ public static class Common
         Result res = LoggingService.SetupFileLogging(
             _appDtvConfig.LogDir,
             APP_KEYNAME_DFL,
-            LogLevelEnum.Normal,
+            LogLevelEnum.Info,
             new TimeSpan(1, 0, 0),
             90);
         if (res.OpSucceeded == false)

@@ -86,7 +86,7 @@ namespace De.Torderel.DALTEVO.Framework.FV
             Result res = LoggingService.SetupFileLogging(
                 _appDtvConfig.LogDir,
                 appName,
-                LogLevelEnum.Normal,
+                LogLevelEnum.Info,
                 new TimeSpan(1, 0, 0),
                 90);
             if (res.OpSucceeded == false)

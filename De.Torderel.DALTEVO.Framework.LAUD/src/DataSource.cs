@@ -185,7 +185,7 @@ namespace De.Torderel.DALTEVO.Framework.LAUD
                     }
                 }
 
-                LoggingService.Log(LogLevelEnum.Information, "DataSource: no schema found. " + firstTwoLines);
+                LoggingService.Log(LogLevelEnum.Info, "DataSource: no schema found. " + firstTwoLines);
                 return null;
             }
 

@@ -44,7 +44,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
             int iAbrechnungsMonatVon, bool bCurrentYearVon, int iAbrechnungsMonatBis, bool bCurrentYearBis,
             bool bSubsequentCalculation, bool bDeleteResponseFileAfterImport)
         {
-            LoggingService.Log(LogLevelEnum.INFO, "RZ Daten: get data.");
+            LoggingService.Log(LogLevelEnum.Info, "RZ Daten: get data.");
 
             // The working directory and the template copy are created first, with one order block
             // per client. A failure there is not returned at once but thrown inside the try, so
@@ -65,7 +65,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
                 // longer reachable through RzFldMgr after this line.
                 RzFldMgr = new RzFolderMgr();
 
-                LoggingService.Log(LogLevelEnum.INFO, "RZ Daten using query xml : " + strQueryFile);
+                LoggingService.Log(LogLevelEnum.Info, "RZ Daten using query xml : " + strQueryFile);
                 if (!RzFldMgr.InitRzFolder(strQueryFile))
                 {
                     throw new DatenRZException(string.Format("RzFolder für Datei '{0}' konnte nicht initialisiert werden.", strQueryFile));
@@ -174,7 +174,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
                 // Catches both the rethrown template error and any failure while filling orders.
                 // The text is logged and returned in the Result, and no exception leaves the
                 // method.
-                LoggingService.Log(LogLevelEnum.ERROR, "RZ Daten: Error while trying to get data: " + e.Message);
+                LoggingService.Log(LogLevelEnum.Error, "RZ Daten: Error while trying to get data: " + e.Message);
 
                 result.OpSucceeded = false;
                 result.ErrMsg = "RZ Daten: Error while trying to get data: " + e.Message;                
@@ -278,7 +278,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
 
             // GetType() gives the runtime type, so a derived class logs under its own name.
             string procName = this.GetType().Name + ": GenerateDalmQueryXmlFileAbsYear";
-            LoggingService.Log(LogLevelEnum.DEBUG, procName + " start.");
+            LoggingService.Log(LogLevelEnum.Debug, procName + " start.");
 
             Result result = CreateCurrentQueryXmlFile(out strQueryFile, strMandant.Length);
 
@@ -292,7 +292,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
                 }
                 RzFldMgr = new RzFolderMgr();
 
-                LoggingService.Log(LogLevelEnum.DEBUG, procName + " Query-Template=" + strQueryFile);
+                LoggingService.Log(LogLevelEnum.Debug, procName + " Query-Template=" + strQueryFile);
                 // The DALM flag is passed to InitRzFolder. Afterwards the folder itself gets the
                 // consultant, the first client and MyConfig.ComponentId, which GetData does not
                 // set.
@@ -362,7 +362,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
             }
             catch (Exception e)
             {
-                LoggingService.Log(LogLevelEnum.ERROR, procName + " Error: " + e.Message);
+                LoggingService.Log(LogLevelEnum.Error, procName + " Error: " + e.Message);
 
                 result.OpSucceeded = false;
                 result.ErrMsg = procName + " Error: " + e.Message;                
@@ -389,7 +389,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
         {
             // Main builder for client lists. Months are made relative to the year through the two
             // bCurrentYear flags, and bUpdateDALMFields is handed to InitRzFolder.
-            LoggingService.Log(LogLevelEnum.INFO, "RZ Daten: get data.");
+            LoggingService.Log(LogLevelEnum.Info, "RZ Daten: get data.");
 
             Result result = CreateCurrentQueryXmlFile(out strQueryFile, strMandant.Length);
 
@@ -403,7 +403,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
                 }
                 RzFldMgr = new RzFolderMgr();
 
-                LoggingService.Log(LogLevelEnum.INFO, "RZ Daten using query xml : " + strQueryFile);
+                LoggingService.Log(LogLevelEnum.Info, "RZ Daten using query xml : " + strQueryFile);
                 if (!RzFldMgr.InitRzFolder(strQueryFile, bUpdateDALMFields))
                 {
                     throw new DatenRZException(string.Format("RzFolder für Datei '{0}' konnte nicht initialisiert werden.", strQueryFile));
@@ -501,7 +501,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
             }
             catch (Exception e)
             {
-                LoggingService.Log(LogLevelEnum.ERROR, "RZ Daten: Error while trying to get data: " + e.Message);
+                LoggingService.Log(LogLevelEnum.Error, "RZ Daten: Error while trying to get data: " + e.Message);
 
                 result.OpSucceeded = false;
                 result.ErrMsg = "RZ Daten: Error while trying to get data: " + e.Message;                
@@ -548,7 +548,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
         {
             // Employee variant: there is one order block per personnel number instead of per
             // client, and each order also gets PersNr and the confirmation year iYear.
-            LoggingService.Log(LogLevelEnum.INFO, "RZ Daten: get data.");
+            LoggingService.Log(LogLevelEnum.Info, "RZ Daten: get data.");
 
             // iCount becomes the total number of personnel numbers: the client count plus (list
             // length − 1) for each client. Example: {"100": [7, 8], "200": [9]} gives 2 + 1 + 0 =
@@ -571,7 +571,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
                 }
                 RzFldMgr = new RzFolderMgr();
 
-                LoggingService.Log(LogLevelEnum.INFO, "RZ Daten using query xml : " + strQueryFile);
+                LoggingService.Log(LogLevelEnum.Info, "RZ Daten using query xml : " + strQueryFile);
                 if (!RzFldMgr.InitRzFolder(strQueryFile, bUpdateDALMFields))
                 {
                     throw new DatenRZException(string.Format("RzFolder für Datei '{0}' konnte nicht initialisiert werden.", strQueryFile));
@@ -675,7 +675,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
             }
             catch (Exception e)
             {
-                LoggingService.Log(LogLevelEnum.ERROR, "RZ Daten: Error while trying to get data: " + e.Message);
+                LoggingService.Log(LogLevelEnum.Error, "RZ Daten: Error while trying to get data: " + e.Message);
 
                 result.OpSucceeded = false;
                 result.ErrMsg = "RZ Daten: Error while trying to get data: " + e.Message;                
@@ -697,7 +697,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
             // TableNameKZF table and its value, and anything from chBeforeExtraInfo on is cut off
             // a value. All values per identifier are collected, expanded into rows of TableName
             // and written with one UpdateTable call.
-            LoggingService.Log(LogLevelEnum.INFO, "Employee Daten: save data");
+            LoggingService.Log(LogLevelEnum.Info, "Employee Daten: save data");
 
             Result result = new Result(false, string.Empty);
 
@@ -930,7 +930,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
             catch (Exception e)
             {
                 result.OpSucceeded = false;
-                LoggingService.Log(LogLevelEnum.ERROR, "Employee Daten save data: Data could not be saved: " + e.Message);
+                LoggingService.Log(LogLevelEnum.Error, "Employee Daten save data: Data could not be saved: " + e.Message);
                 result.ErrMsg = "Employee Daten save data: Data could not be saved: " + e.Message;
             }
 
@@ -949,7 +949,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
             // entries of a group, and inside an entry 'ÿ' separates an identifier from its value.
             // Each 'ý' group, counted across all outer chunks, becomes its own set of rows in
             // TableName. The table is always cleared first.
-            LoggingService.Log(LogLevelEnum.INFO, "Employee Daten: save data");
+            LoggingService.Log(LogLevelEnum.Info, "Employee Daten: save data");
 
             Result result = new Result(false, string.Empty);
 
@@ -1222,7 +1222,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
             catch (Exception e)
             {
                 result.OpSucceeded = false;
-                LoggingService.Log(LogLevelEnum.ERROR, "Employee Daten save data: Data could not be saved: " + e.Message);
+                LoggingService.Log(LogLevelEnum.Error, "Employee Daten save data: Data could not be saved: " + e.Message);
                 result.ErrMsg = "Employee Daten save data: Data could not be saved: " + e.Message;
             }
 
@@ -1233,7 +1233,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
         {
             // Uses the same three-level parser as SaveData(byte[]), but clearing the table is
             // optional.
-            LoggingService.Log(LogLevelEnum.INFO, "Employee Daten: save data");
+            LoggingService.Log(LogLevelEnum.Info, "Employee Daten: save data");
 
             Result result = new Result(false, string.Empty);
 
@@ -1500,7 +1500,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
             catch (Exception e)
             {
                 result.OpSucceeded = false;
-                LoggingService.Log(LogLevelEnum.ERROR, "Employee Daten save data: Data could not be saved: " + e.Message);
+                LoggingService.Log(LogLevelEnum.Error, "Employee Daten save data: Data could not be saved: " + e.Message);
                 result.ErrMsg = "Employee Daten save data: Data could not be saved: " + e.Message;
             }
 
@@ -1522,7 +1522,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
         {
             // BUH1 variant of SaveData(byte[], bool). It chooses the outer separator first, then
             // parses like that overload, and finally copies two column values over all rows.
-            LoggingService.Log(LogLevelEnum.INFO, "Employee Daten: save data");
+            LoggingService.Log(LogLevelEnum.Info, "Employee Daten: save data");
 
             Result result = new Result(false, string.Empty);
 
@@ -1823,7 +1823,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
             catch (Exception e)
             {
                 result.OpSucceeded = false;
-                LoggingService.Log(LogLevelEnum.ERROR, "Employee Daten save data: Data could not be saved: " + e.Message);
+                LoggingService.Log(LogLevelEnum.Error, "Employee Daten save data: Data could not be saved: " + e.Message);
                 result.ErrMsg = "Employee Daten save data: Data could not be saved: " + e.Message;
             }
 
@@ -1971,7 +1971,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
             }
             catch (Exception e)
             {
-                LoggingService.Log(LogLevelEnum.ERROR, "DALM Daten.SaveData: Data could not be saved: " + e.Message);
+                LoggingService.Log(LogLevelEnum.Error, "DALM Daten.SaveData: Data could not be saved: " + e.Message);
                 result.ErrMsg = "DALM Daten.SaveData: Data could not be saved: " + e.Message;
                 result.OpSucceeded = false;
             }
@@ -1985,7 +1985,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
             // Removes the current user's working directories whose name stamp lies at least
             // DaysToKeep days back. Folders of other users are skipped, and a failure on one
             // folder is logged without stopping the others.
-            LoggingService.Log(LogLevelEnum.INFO, "RZ Daten: delete old rz responses.");
+            LoggingService.Log(LogLevelEnum.Info, "RZ Daten: delete old rz responses.");
 
             CultureInfo provider = new CultureInfo(CultureInfo.CurrentCulture.Name);
             // Binds the 'Y' format to the pattern yyyyMMdd_HHmmss_fff on a culture copy.
@@ -2045,7 +2045,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
                     //Sonst wird eine Ausnahmemeldung gemacht
                 catch (Exception e)
                 {
-                    LoggingService.Log(LogLevelEnum.ERROR,
+                    LoggingService.Log(LogLevelEnum.Error,
                                        "RZ Daten: Error while trying to delete old rz responses: " + e.Message);
                 }
             }
@@ -2059,7 +2059,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
             Result result = new Result(false, string.Empty);
             try
             {
-                LoggingService.Log(LogLevelEnum.INFO, "RZ Daten: entering CreateCurrentQueryXmlFile");
+                LoggingService.Log(LogLevelEnum.Info, "RZ Daten: entering CreateCurrentQueryXmlFile");
 
                 string strToday;
 
@@ -2069,7 +2069,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
                 //Das Verzeichnis des Templates wird gesucht
                 string strTemplateDir = TemplateDir;
                 string fqTemplateXmlRzFolderDefinition = Path.Combine(strTemplateDir, QueryXmlFileName);
-                LoggingService.Log(LogLevelEnum.INFO, "RZ Daten: CreateCurrentQueryXmlFile fqTemplateXmlRzFolderDefinition : " + fqTemplateXmlRzFolderDefinition);
+                LoggingService.Log(LogLevelEnum.Info, "RZ Daten: CreateCurrentQueryXmlFile fqTemplateXmlRzFolderDefinition : " + fqTemplateXmlRzFolderDefinition);
 
                 //Methode wird gefunden, um das Datenverzeichnis zu erzeugen
                 string strDataRootDir = DataRootDir;
@@ -2085,7 +2085,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
                 string currentRequestResponseDir = Path.Combine(strDataRootDir, strUser + "_" + strToday);
 
                 //Das Arbeitsverzeichnis wird erstellt. Existiert es bereits, wird abgebrochen
-                LoggingService.Log(LogLevelEnum.INFO, "RZ Daten: CreateCurrentQueryXmlFile currentRequestResponseDir : " + currentRequestResponseDir);
+                LoggingService.Log(LogLevelEnum.Info, "RZ Daten: CreateCurrentQueryXmlFile currentRequestResponseDir : " + currentRequestResponseDir);
                 // The directory name is the cleaned user name plus a millisecond timestamp, as in
                 // user_yyyyMMdd_HHmmss_fff. CreateWorkingDirectory refuses a name that already
                 // exists, so a second call for the same user within the same millisecond fails.
@@ -2093,7 +2093,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
                 if (!result.OpSucceeded)
                 {
                     result.ErrMsg = "RZ Daten: CreateCurrentQueryXmlFile failed : cannot create working directory " + currentRequestResponseDir;
-                    LoggingService.Log(LogLevelEnum.ERROR, "RZ Daten: CreateCurrentQueryXmlFile failed : cannot create working directory " + currentRequestResponseDir);
+                    LoggingService.Log(LogLevelEnum.Error, "RZ Daten: CreateCurrentQueryXmlFile failed : cannot create working directory " + currentRequestResponseDir);
                     currentQueryXml = null;
                     result.OpSucceeded = false;
                     return result;
@@ -2219,12 +2219,12 @@ namespace De.Torderel.DALTEVO.Framework.RZ
                 // same working-directory message and a null path. The directory created above is
                 // not removed.
                 result.ErrMsg = "RZ Daten: CreateCurrentQueryXmlFile failed : cannot create working directory " + e.Message;
-                LoggingService.Log(LogLevelEnum.ERROR, "RZ Daten: CreateCurrentQueryXmlFile failed : cannot create working directory " + e.Message);
+                LoggingService.Log(LogLevelEnum.Error, "RZ Daten: CreateCurrentQueryXmlFile failed : cannot create working directory " + e.Message);
                 currentQueryXml = null;
                 result.OpSucceeded = false;
                 return result;
             }
-            LoggingService.Log(LogLevelEnum.INFO, "RZ Daten: leaving CreateCurrentQueryXmlFile");
+            LoggingService.Log(LogLevelEnum.Info, "RZ Daten: leaving CreateCurrentQueryXmlFile");
             result.ErrMsg = string.Empty;
             result.OpSucceeded = true;
             return result;
@@ -2247,13 +2247,13 @@ namespace De.Torderel.DALTEVO.Framework.RZ
 
             try
             {
-                LoggingService.Log(LogLevelEnum.INFO, "RZ Daten: creating working directory");
+                LoggingService.Log(LogLevelEnum.Info, "RZ Daten: creating working directory");
                 if (Directory.Exists(currentRequestResponseDir))
                 {
                     result.ErrMsg = "Das Verzeichnis für Dateien des Abrufs / Empfangs existiert bereits."
                                        + Environment.NewLine + "Eindeutigkeit verletzt. Aktion wird abgebrochen.";
                     result.OpSucceeded = false;
-                    LoggingService.Log(LogLevelEnum.ERROR, String.Format("RZ Daten creating working directory: requestResponseDir {0} already exists - request is cancelled", currentRequestResponseDir));
+                    LoggingService.Log(LogLevelEnum.Error, String.Format("RZ Daten creating working directory: requestResponseDir {0} already exists - request is cancelled", currentRequestResponseDir));
                     return result;
                 }
 
@@ -2262,7 +2262,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
                 {
                     result.ErrMsg = "Verzeichnis für Abruf/Empfang konnte nicht erstellt werden.";
                     result.OpSucceeded = false;
-                    LoggingService.Log(LogLevelEnum.ERROR, String.Format("RZ Daten creating working directory: requestResponseDir {0} could not be created - request is cancelled", currentRequestResponseDir));
+                    LoggingService.Log(LogLevelEnum.Error, String.Format("RZ Daten creating working directory: requestResponseDir {0} could not be created - request is cancelled", currentRequestResponseDir));
                     return result;
                 }
                 result.ErrMsg = string.Empty;
@@ -2273,7 +2273,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
             {
                 result.ErrMsg = "Fehler in CreateWorkingDirectory : " + e.Message;
                 result.OpSucceeded = false;
-                LoggingService.Log(LogLevelEnum.ERROR, String.Format("RZ Daten creating working directory: error while creating requestResponseDir {0} ", currentRequestResponseDir));
+                LoggingService.Log(LogLevelEnum.Error, String.Format("RZ Daten creating working directory: error while creating requestResponseDir {0} ", currentRequestResponseDir));
                 return result;
             }
         }
@@ -2289,7 +2289,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
             Result result = new Result(true, String.Empty);
             try
             {
-                LoggingService.Log(LogLevelEnum.INFO, "RZ Daten: check the number of the received orders");
+                LoggingService.Log(LogLevelEnum.Info, "RZ Daten: check the number of the received orders");
 
                 XDocument probe = XDocument.Load(RzFldMgr.CurrentRzFolder.Definition.FqXmlRequestFile);
                 System.Xml.Linq.XName tagName;
@@ -2326,7 +2326,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
             }
             catch (Exception e)
             {
-                LoggingService.Log(LogLevelEnum.ERROR, "RZ Daten: Checking for all orders failed : " + e.Message);
+                LoggingService.Log(LogLevelEnum.Error, "RZ Daten: Checking for all orders failed : " + e.Message);
 
                 result.OpSucceeded = false;
                 result.ErrMsg = "Checking for all orders failed : " + e.Message;                

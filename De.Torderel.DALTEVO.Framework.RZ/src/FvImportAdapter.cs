@@ -471,7 +471,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
             catch (Exception ex)
             {
                 // The failure is logged and passed on, so Import stops and returns false.
-                LoggingService.Log(LogLevelEnum.ERROR, "AddDataRow failed : " + ex.Message);
+                LoggingService.Log(LogLevelEnum.Error, "AddDataRow failed : " + ex.Message);
                 throw;
             }
         }
@@ -545,7 +545,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
             }
             catch (Exception ex)
             {
-                LoggingService.Log(LogLevelEnum.ERROR, "AddDataRow failed : " + ex.Message);
+                LoggingService.Log(LogLevelEnum.Error, "AddDataRow failed : " + ex.Message);
                 throw;
             }
         }

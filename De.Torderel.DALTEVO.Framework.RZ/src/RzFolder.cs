@@ -117,7 +117,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
             catch (Exception ex)
             {
                 LoggingService.Log(
-                    LogLevelEnum.ERROR,
+                    LogLevelEnum.Error,
                     "RzFolder.GetCustomProperties failed " + ex.Message);
             }
             return null;
@@ -132,7 +132,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
             catch (Exception ex)
             {
                 LoggingService.Log(
-                     LogLevelEnum.ERROR,
+                     LogLevelEnum.Error,
                      "RzFolder.SetCustomProperties failed " + ex.Message);
             }
         }
@@ -157,7 +157,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
             catch (Exception ex)
             {
                 LoggingService.Log(
-                     LogLevelEnum.ERROR,
+                     LogLevelEnum.Error,
                      "RzFolder.DeserializeCustomProperties failed : " + ex.Message);
                 return null;
             }
@@ -179,7 +179,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
             catch (Exception ex)
             {
                 LoggingService.Log(
-                        LogLevelEnum.ERROR,
+                        LogLevelEnum.Error,
                         "RzFolder.SerializeCustomProperties failed : " + ex.Message); 
                 return null;
             }

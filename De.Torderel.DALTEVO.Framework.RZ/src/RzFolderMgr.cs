@@ -145,7 +145,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
             }
             catch (Exception ex)
             {
-                LoggingService.Log(LogLevelEnum.ERROR, "RzFolderMgr.InitRzFolder failed for '" + fqXmlRequestFile + "' : " + ex.Message);
+                LoggingService.Log(LogLevelEnum.Error, "RzFolderMgr.InitRzFolder failed for '" + fqXmlRequestFile + "' : " + ex.Message);
                 return false;
             }
         }
@@ -231,7 +231,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
             }
             catch (Exception ex)
             {
-                LoggingService.Log(LogLevelEnum.ERROR, "RzFolderMgr.SendRzTask failed : " + ex.Message);
+                LoggingService.Log(LogLevelEnum.Error, "RzFolderMgr.SendRzTask failed : " + ex.Message);
                 return false;
             }
         }
@@ -268,7 +268,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
             }
             catch (Exception ex)
             {
-                LoggingService.Log(LogLevelEnum.ERROR, "RzFolderMgr.UpdateRzStateAndCurrentProgress failed : " + ex.Message);
+                LoggingService.Log(LogLevelEnum.Error, "RzFolderMgr.UpdateRzStateAndCurrentProgress failed : " + ex.Message);
             }
         }
 
@@ -353,7 +353,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
             }
             catch (Exception ex)
             {
-                LoggingService.Log(LogLevelEnum.ERROR, "RzFolderMgr.ReceiveRzResponse failed : " + ex.Message);
+                LoggingService.Log(LogLevelEnum.Error, "RzFolderMgr.ReceiveRzResponse failed : " + ex.Message);
                 return new Result(false, ex.Message);
             }
         }

@@ -364,7 +364,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
             catch (Exception ex)
             {
                 LoggingService.Log(
-                         LogLevelEnum.ERROR,
+                         LogLevelEnum.Error,
                          "BuildReponseDataTable failed : " + ex.Message);
                 return false;
             } // try-catch
@@ -424,7 +424,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
             catch (Exception ex)
             {
                 LoggingService.Log(
-                    LogLevelEnum.ERROR,
+                    LogLevelEnum.Error,
                     "PopulateResponseDataTable failed : " + ex.Message);
                 bRet = false;
             }

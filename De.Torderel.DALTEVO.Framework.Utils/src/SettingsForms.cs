@@ -197,7 +197,7 @@ namespace De.Torderel.DALTEVO.Framework.Utils
             {
                 // Exceptions inside the loop are caught per row, so this handles a null
                 // drSettings, for which foreach throws before any row is read.
-                LoggingService.Log(LogLevelEnum.Warning, "LoadControlSettings: DataSet ist leer! " + ex.Message);
+                LoggingService.Log(LogLevelEnum.Warn, "LoadControlSettings: DataSet ist leer! " + ex.Message);
             }
         }
 
@@ -388,7 +388,7 @@ namespace De.Torderel.DALTEVO.Framework.Utils
             {
                 // Catches any NullReferenceException from the loop, for example from a path that
                 // resolves to nothing, and logs it with the empty-DataSet text.
-                LoggingService.Log(LogLevelEnum.Warning, "SaveControlSettings: DataSet ist leer! " + ex.Message);
+                LoggingService.Log(LogLevelEnum.Warn, "SaveControlSettings: DataSet ist leer! " + ex.Message);
             }
             catch (Exception ex)
             {
@@ -571,7 +571,7 @@ namespace De.Torderel.DALTEVO.Framework.Utils
             {
                 // Reached by any NullReferenceException in the loop, including the null
                 // lstNotSaving case, not only an empty DataSet.
-                LoggingService.Log(LogLevelEnum.Warning, "SaveControlSettings: DataSet ist leer! " + ex.Message);
+                LoggingService.Log(LogLevelEnum.Warn, "SaveControlSettings: DataSet ist leer! " + ex.Message);
             }
             catch (Exception ex)
             {

@@ -64,7 +64,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
             {
                 // The message keeps the exception text, so the caller sees the underlying Excel
                 // error along with the method name.
-                LoggingService.Log(LogLevelEnum.LL_ERROR, this.GetType().Name + " CopyCells: " + ex.Message);
+                LoggingService.Log(LogLevelEnum.Error, this.GetType().Name + " CopyCells: " + ex.Message);
                 result.ErrMsg = "CopyCells: Error while trying to copy cells. " + ex.Message;
                 result.OpSucceeded = false;
             }
@@ -145,7 +145,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
             }
             catch (Exception ex)
             {
-                LoggingService.Log(LogLevelEnum.LL_ERROR, this.GetType().Name + " CopyCells: " + ex.Message);
+                LoggingService.Log(LogLevelEnum.Error, this.GetType().Name + " CopyCells: " + ex.Message);
                 result.ErrMsg = "CopyCells: Error while trying to copy cells. " + ex.Message;
                 result.OpSucceeded = false;
             }
@@ -191,7 +191,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
             }
             catch (Exception ex)
             {
-                LoggingService.Log(LogLevelEnum.LL_ERROR, this.GetType().Name + " CopyCells: " + ex.Message);
+                LoggingService.Log(LogLevelEnum.Error, this.GetType().Name + " CopyCells: " + ex.Message);
                 result.ErrMsg = "CopyCells: Error while trying to copy cells. " + ex.Message;
                 result.OpSucceeded = false;
             }
@@ -248,7 +248,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
             }
             catch (Exception ex)
             {
-                LoggingService.Log(LogLevelEnum.LL_ERROR, this.GetType().Name + " CopyCells: " + ex.Message);
+                LoggingService.Log(LogLevelEnum.Error, this.GetType().Name + " CopyCells: " + ex.Message);
                 result.ErrMsg = "CopyCells: Error while trying to copy cells. " + ex.Message;
                 result.OpSucceeded = false;
             }
@@ -287,7 +287,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
             }
             catch (Exception ex)
             {
-                LoggingService.Log(LogLevelEnum.LL_ERROR, this.GetType().Name + " CopyCells: " + ex.Message);
+                LoggingService.Log(LogLevelEnum.Error, this.GetType().Name + " CopyCells: " + ex.Message);
                 result.ErrMsg = "CopyCells: Error while trying to copy cells. " + ex.Message;
                 result.OpSucceeded = false;
             }
@@ -323,7 +323,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
             }
             catch (Exception ex)
             {
-                LoggingService.Log(LogLevelEnum.LL_ERROR, this.GetType().Name + " DeleteRow: " + ex.Message);
+                LoggingService.Log(LogLevelEnum.Error, this.GetType().Name + " DeleteRow: " + ex.Message);
                 result.ErrMsg = "DeleteRow: Error while trying to delete row. " + ex.Message;
                 result.OpSucceeded = false;
             }
@@ -358,7 +358,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
             }
             catch (Exception ex)
             {
-                LoggingService.Log(LogLevelEnum.LL_ERROR, this.GetType().Name + " DeleteColumn: " + ex.Message);
+                LoggingService.Log(LogLevelEnum.Error, this.GetType().Name + " DeleteColumn: " + ex.Message);
                 result.ErrMsg = "DeleteColumn: Error while trying to delete column. " + ex.Message;
                 result.OpSucceeded = false;
             }
@@ -404,7 +404,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
             }
             catch (Exception ex)
             {
-                LoggingService.Log(LogLevelEnum.LL_ERROR, this.GetType().Name + " DeleteColumn: " + ex.Message);
+                LoggingService.Log(LogLevelEnum.Error, this.GetType().Name + " DeleteColumn: " + ex.Message);
                 result.ErrMsg = "DeleteColumn: Error while trying to delete column. " + ex.Message;
                 result.OpSucceeded = false;
             }

@@ -52,7 +52,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
             {
                 // Nothing is thrown to the caller, who must check OpSucceeded on the returned
                 // Result.
-                LoggingService.Log(LogLevelEnum.ERROR, GetType().Name + " DeleteCells: " + myE.Message);
+                LoggingService.Log(LogLevelEnum.Error, GetType().Name + " DeleteCells: " + myE.Message);
                 objResult.ErrMsg = "DeleteCells: Error while trying to delete cells. " + myE.Message;
                 objResult.OpSucceeded = false;
             }
@@ -107,7 +107,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
             {
                 // Whatever goes wrong, the error is logged with the class name and the caller
                 // still gets a Result back, not an exception.
-                LoggingService.Log(LogLevelEnum.ERROR, GetType().Name + " DeleteCells: " + myE.Message);
+                LoggingService.Log(LogLevelEnum.Error, GetType().Name + " DeleteCells: " + myE.Message);
                 objResult.ErrMsg = "DeleteCells: Error while trying to delete cells. " + myE.Message;
                 objResult.OpSucceeded = false;
             }
@@ -155,7 +155,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
             }
             catch (Exception myE)
             {
-                LoggingService.Log(LogLevelEnum.ERROR, GetType().Name + " DeleteCells: " + myE.Message);
+                LoggingService.Log(LogLevelEnum.Error, GetType().Name + " DeleteCells: " + myE.Message);
                 objResult.ErrMsg = "DeleteCells: Error while trying to delete cells. " + myE.Message;
                 objResult.OpSucceeded = false;
             }
@@ -246,7 +246,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
             }
             catch (Exception myE)
             {
-                LoggingService.Log(LogLevelEnum.ERROR, GetType().Name + " GetCellData: " + myE.Message);
+                LoggingService.Log(LogLevelEnum.Error, GetType().Name + " GetCellData: " + myE.Message);
                 // Only the message is passed on, so callers catch XLSException and not the
                 // original Excel or runtime exception.
                 throw new XLSException(myE.Message);
@@ -312,7 +312,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
             }
             catch (Exception myE)
             {
-                LoggingService.Log(LogLevelEnum.ERROR, GetType().Name + " GetCellData: " + myE.Message);
+                LoggingService.Log(LogLevelEnum.Error, GetType().Name + " GetCellData: " + myE.Message);
                 // Failures while resolving column letters and failures while reading are reported
                 // the same way, as XLSException with the original message.
                 throw new XLSException(myE.Message);
@@ -363,7 +363,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
             }
             catch (Exception myE)
             {
-                LoggingService.Log(LogLevelEnum.ERROR, GetType().Name + " GetUsedRangeData: " + myE.Message);
+                LoggingService.Log(LogLevelEnum.Error, GetType().Name + " GetUsedRangeData: " + myE.Message);
                 // Like GetCellData, errors are logged and raised again as XLSException, so no
                 // partly filled array is ever returned.
                 throw new XLSException(myE.Message);

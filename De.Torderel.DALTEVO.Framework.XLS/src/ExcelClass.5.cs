@@ -101,7 +101,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
                 {
                     // The original exception is logged here and then replaced, so callers receive
                     // only its message text, not its type or stack.
-                    LoggingService.Log(LogLevelEnum.LOG__ERROR, this.GetType().Name + " GetSheetData: " + ex.Message);
+                    LoggingService.Log(LogLevelEnum.Error, this.GetType().Name + " GetSheetData: " + ex.Message);
                     throw new Exception("GetSheetData: Error while data of specified sheet. " + ex.Message);
                 }
                 finally
@@ -219,7 +219,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
             }
             catch (Exception ex)
             {
-                LoggingService.Log(LogLevelEnum.LOG__ERROR, this.GetType().Name + " GetFileData: " + ex.Message);
+                LoggingService.Log(LogLevelEnum.Error, this.GetType().Name + " GetFileData: " + ex.Message);
                 // XLSException carries only the message, so the type and stack of the provider
                 // error are lost to the caller.
                 throw new XLSException(ex.Message);
@@ -236,7 +236,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
         /// </summary>
         public string GetColumnName(int nColumnIndex)
         {
-            LoggingService.Log(LogLevelEnum.LOG__DEBUG, "Excel Struktur Form: Index <==> Column.");
+            LoggingService.Log(LogLevelEnum.Debug, "Excel Struktur Form: Index <==> Column.");
             StringBuilder sb = new StringBuilder();
             // The original index is kept because nColumnIndex is overwritten for the recursive
             // prefix, while the last letter must come from the requested value.
@@ -264,7 +264,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
         /// </summary>
         public int GetColumnIndex(string strColumnName)
         {
-            LoggingService.Log(LogLevelEnum.LOG__DEBUG, "Excel Struktur Form: Column <==> Index.");
+            LoggingService.Log(LogLevelEnum.Debug, "Excel Struktur Form: Column <==> Index.");
             // The first letter alone is the answer for one-letter names.
             int nCurrPosition = strColumnName[0] - 0x41; // A-65 = 0
             bool is2ndCharCase = true;
@@ -346,7 +346,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
             }
             catch (Exception ex)
             {
-                LoggingService.Log(LogLevelEnum.LOG__ERROR, this.GetType().Name + " FormatEuro: " + ex.Message);
+                LoggingService.Log(LogLevelEnum.Error, this.GetType().Name + " FormatEuro: " + ex.Message);
                 myResult.ErrMsg = "FormatEuro: Error while trying to set data format to Euro. " + ex.Message;
                 myResult.OpSucceeded = false;
             }
@@ -403,7 +403,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
             }
             catch (Exception ex)
             {
-                LoggingService.Log(LogLevelEnum.LOG__ERROR, this.GetType().Name + " FormatDecimal: " + ex.Message);
+                LoggingService.Log(LogLevelEnum.Error, this.GetType().Name + " FormatDecimal: " + ex.Message);
                 myResult.ErrMsg = "FormatDecimal: Error while trying to set data format to decimal. " + ex.Message;
                 myResult.OpSucceeded = false;
             }
@@ -443,7 +443,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
             }
             catch (Exception ex)
             {
-                LoggingService.Log(LogLevelEnum.LOG__ERROR, this.GetType().Name + " FormatInteger: " + ex.Message);
+                LoggingService.Log(LogLevelEnum.Error, this.GetType().Name + " FormatInteger: " + ex.Message);
                 myResult.ErrMsg = "FormatInteger: Error while trying to set data format to integer. " + ex.Message;
                 myResult.OpSucceeded = false;
             }
@@ -483,7 +483,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
             }
             catch (Exception ex)
             {
-                LoggingService.Log(LogLevelEnum.LOG__ERROR, this.GetType().Name + " FormatText: " + ex.Message);
+                LoggingService.Log(LogLevelEnum.Error, this.GetType().Name + " FormatText: " + ex.Message);
                 myResult.ErrMsg = "FormatText: Error while trying to set data format to text. " + ex.Message;
                 myResult.OpSucceeded = false;
             }
@@ -536,7 +536,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
             }
             catch (Exception ex)
             {
-                LoggingService.Log(LogLevelEnum.LOG__ERROR, this.GetType().Name + " FormatDate: " + ex.Message);
+                LoggingService.Log(LogLevelEnum.Error, this.GetType().Name + " FormatDate: " + ex.Message);
                 myResult.ErrMsg = "FormatDate: Error while trying to set data format to date. " + ex.Message;
                 myResult.OpSucceeded = false;
             }
@@ -583,7 +583,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
             }
             catch (Exception ex)
             {
-                LoggingService.Log(LogLevelEnum.LOG__ERROR, this.GetType().Name + " FormatPercent: " + ex.Message);
+                LoggingService.Log(LogLevelEnum.Error, this.GetType().Name + " FormatPercent: " + ex.Message);
                 myResult.ErrMsg = "FormatPercent: Error while trying to set data format to percent. " + ex.Message;
                 myResult.OpSucceeded = false;
             }
@@ -619,7 +619,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
             }
             catch (Exception ex)
             {
-                LoggingService.Log(LogLevelEnum.LOG__ERROR, this.GetType().Name + " FormatUserDefined: " + ex.Message);
+                LoggingService.Log(LogLevelEnum.Error, this.GetType().Name + " FormatUserDefined: " + ex.Message);
                 myResult.ErrMsg = "FormatUserDefined: Error while trying to set user defined data format. " + ex.Message;
                 myResult.OpSucceeded = false;
             }
@@ -650,7 +650,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
             }
             catch (Exception ex)
             {
-                LoggingService.Log(LogLevelEnum.LOG__ERROR, this.GetType().Name + " FormatUserDefined: " + ex.Message);
+                LoggingService.Log(LogLevelEnum.Error, this.GetType().Name + " FormatUserDefined: " + ex.Message);
                 myResult.ErrMsg = "FormatUserDefined: Error while trying to set user defined data format. " + ex.Message;
                 myResult.OpSucceeded = false;
             }
@@ -681,7 +681,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
             }
             catch (Exception ex)
             {
-                LoggingService.Log(LogLevelEnum.LOG__ERROR, this.GetType().Name + " SetBackgroundColor: " + ex.Message);
+                LoggingService.Log(LogLevelEnum.Error, this.GetType().Name + " SetBackgroundColor: " + ex.Message);
                 myResult.ErrMsg = "SetBackgroundColor: Error while trying to set background color. " + ex.Message;
                 myResult.OpSucceeded = false;
             }
@@ -718,7 +718,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
             }
             catch (Exception ex)
             {
-                LoggingService.Log(LogLevelEnum.LOG__ERROR, this.GetType().Name + " SetBackgroundColor: " + ex.Message);
+                LoggingService.Log(LogLevelEnum.Error, this.GetType().Name + " SetBackgroundColor: " + ex.Message);
                 myResult.ErrMsg = "SetBackgroundColor: Error while trying to set background color. " + ex.Message;
                 myResult.OpSucceeded = false;
             }

@@ -184,7 +184,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ.QueryXml
             {
                 if (refFormatId.HasValue == false)
                 {
-                    LoggingService.Log(LogLevelEnum.error,
+                    LoggingService.Log(LogLevelEnum.Error,
                         "MapFormatIdToClrType for Kzf '" + kzf + "' -> refFormatId is NULL");
                     return result;
                 }
@@ -220,7 +220,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ.QueryXml
             }
             catch (Exception e)
             {
-                LoggingService.Log(LogLevelEnum.error, "MapFormatIdToClrType : " + e.Message);
+                LoggingService.Log(LogLevelEnum.Error, "MapFormatIdToClrType : " + e.Message);
             }
             return result;
         }
@@ -237,7 +237,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ.QueryXml
             {
                 if (refFormatId.HasValue == false)
                 {
-                    LoggingService.Log(LogLevelEnum.error,
+                    LoggingService.Log(LogLevelEnum.Error,
                         "MapFormatIdToRzFmt for Kzf '" + kzf + "' -> refFormatId is NULL");
                     return rzFmt;
                 }
@@ -268,7 +268,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ.QueryXml
             }
             catch (Exception e)
             {
-                LoggingService.Log(LogLevelEnum.error, "MapFormatIdToRzFmt : " + e.Message);
+                LoggingService.Log(LogLevelEnum.Error, "MapFormatIdToRzFmt : " + e.Message);
             }
             return rzFmt;
         }
@@ -323,7 +323,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ.QueryXml
                 fieldNameToDalyMetaField = null;
                 rslt.OpSucceeded = false;
                 rslt.ErrMsg = e.Message;
-                LoggingService.Log(LogLevelEnum.error, "GetDalyFieldsFromXml failed : " +  e.Message);
+                LoggingService.Log(LogLevelEnum.Error, "GetDalyFieldsFromXml failed : " +  e.Message);
             }
             return rslt;
         }
@@ -356,7 +356,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ.QueryXml
                 kzf2DalyMetaField = null;
                 rslt.OpSucceeded = false;
                 rslt.ErrMsg = e.Message;
-                LoggingService.Log(LogLevelEnum.error, "GetKzfMetaFieldsFromXml : " + e.Message);
+                LoggingService.Log(LogLevelEnum.Error, "GetKzfMetaFieldsFromXml : " + e.Message);
             }
             return rslt; 
         }
@@ -384,7 +384,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ.QueryXml
                 fieldIds.Add(xElem.Element(_dfm.XmlNamespace + "FieldId").Value);
                 allMappedFieldIds = allMappedFieldIds + xElem.Element(_dfm.XmlNamespace + "FieldId").Value + ", ";    
             }
-            LoggingService.Log(LogLevelEnum.debug, string.Format("kzf {0} maps to field ids {1}", kzf, allMappedFieldIds ));
+            LoggingService.Log(LogLevelEnum.Debug, string.Format("kzf {0} maps to field ids {1}", kzf, allMappedFieldIds ));
 
             // Nun ermittele alle Felder im 'MetaField2Node'-Node, welche im 'MetaField'-Node vorhanden sind
             List<XElement> metaField2Node_nodes = _dfm.GetListMetaField2Node(fieldIds);
@@ -394,7 +394,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ.QueryXml
             {
                 allFieldIdsInMetaField2Node = allFieldIdsInMetaField2Node + xElem.Element(_dfm.XmlNamespace + "FieldId").Value + ", ";    
             }
-            LoggingService.Log(LogLevelEnum.debug, string.Format("kzf {0} mapped field ids existing in MetaField2Node {1}", kzf, allFieldIdsInMetaField2Node));
+            LoggingService.Log(LogLevelEnum.Debug, string.Format("kzf {0} mapped field ids existing in MetaField2Node {1}", kzf, allFieldIdsInMetaField2Node));
 
             // Ermittle für jedes Field, ob alle übergeordneten Nodes 'ShowInExplorer' gesetzt haben
             List<string> meta_field_ids_in_kzf_show_in_explorer = new List<string>();
@@ -404,7 +404,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ.QueryXml
                 // the caller's catch.
                 int nodeId = Convert.ToInt32(xElem.Element(this._dfm.XmlNamespace + "NodeId").Value);
                 
-                LoggingService.Log(LogLevelEnum.debug, "determine parent values of 'ShowInExplorer' for nodeId : "
+                LoggingService.Log(LogLevelEnum.Debug, "determine parent values of 'ShowInExplorer' for nodeId : "
                     + nodeId.ToString());
 
                 // Rebuilt for each node so that levels from one node never count against another.
@@ -421,7 +421,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ.QueryXml
                     {
                         explorerTestPossible ++;
                     }
-                    LoggingService.Log(LogLevelEnum.debug, "NodelLevel : " + kvp.Key.ToString() + kvp.Value.ToString());    
+                    LoggingService.Log(LogLevelEnum.Debug, "NodelLevel : " + kvp.Key.ToString() + kvp.Value.ToString());    
                 }
                 if (explorerTestPossible == 0)
                 {
@@ -495,7 +495,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ.QueryXml
             }
             catch (Exception e)
             {
-                LoggingService.Log(LogLevelEnum.error, "CreateDalyMetaField failed : " + e.Message);
+                LoggingService.Log(LogLevelEnum.Error, "CreateDalyMetaField failed : " + e.Message);
                 dmField = null;
             }
             return dmField;
