@@ -82,10 +82,9 @@ namespace De.Torderel.DALTEVO.Framework.FV
             // Clears any loggers already registered before adding the file logger for this
             // component.
             LoggingService.RemoveAllLoggers();
-            var appName = APP_KEYNAME_DFL;
             Result res = LoggingService.SetupFileLogging(
                 _appDtvConfig.LogDir,
-                appName,
+                APP_KEYNAME_DFL,
                 LogLevelEnum.Info,
                 new TimeSpan(1, 0, 0),
                 90);
