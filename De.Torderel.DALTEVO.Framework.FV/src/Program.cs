@@ -158,7 +158,7 @@ namespace De.Torderel.DALTEVO.Framework.FV
             readCmd.Parameters.Add("@orderKey", System.Data.SqlDbType.NVarChar, 256).Value = (object)key ?? DBNull.Value;
             BinaryWriter bw;
             int bufferSize = 100; // Size of the BLOB buffer.
-            Byte[] ouput = new Byte[bufferSize]; // a way to Read the image
+            Byte[] outbyte = new Byte[bufferSize]; // a way to Read the image
             long retval;
             long startIndex = 0;
             var ms = new MemoryStream();
@@ -170,18 +170,18 @@ namespace De.Torderel.DALTEVO.Framework.FV
                 bw = new BinaryWriter(ms);
                 startIndex = 0;
                 // Column 1 is raw_bytes, and orderName in column 0 is never read.
-                retval = reader.GetBytes(1, startIndex, ouput, 0, bufferSize);
+                retval = reader.GetBytes(1, startIndex, outbyte, 0, bufferSize);
                     // Read the bytes into outbyte[] and retain the number of bytes returned.
                     while (retval == bufferSize)
                 {
-                    bw.Write(ouput);
+                    bw.Write(outbyte);
                     bw.Flush();
                     // Reposition start index to end of last buffer and fill buffer.
                     startIndex += bufferSize;
-                    retval = reader.GetBytes(1, startIndex, ouput, 0, bufferSize);
+                    retval = reader.GetBytes(1, startIndex, outbyte, 0, bufferSize);
                     }
                     // Write the remaining buffer.
-                    bw.Write(ouput, 0, (int)retval);
+                    bw.Write(outbyte, 0, (int)retval);
                 bw.Flush();
                 bw.Close();
                 ms.Close();
