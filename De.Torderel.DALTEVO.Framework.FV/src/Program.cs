@@ -171,17 +171,17 @@ namespace De.Torderel.DALTEVO.Framework.FV
                 startIndex = 0;
                 // Column 1 is raw_bytes, and orderName in column 0 is never read.
                 retval = reader.GetBytes(1, startIndex, outbyte, 0, bufferSize);
-                    // Read the bytes into outbyte[] and retain the number of bytes returned.
-                    while (retval == bufferSize)
+                // Read the bytes into outbyte[] and retain the number of bytes returned.
+                while (retval == bufferSize)
                 {
                     bw.Write(outbyte);
                     bw.Flush();
                     // Reposition start index to end of last buffer and fill buffer.
                     startIndex += bufferSize;
                     retval = reader.GetBytes(1, startIndex, outbyte, 0, bufferSize);
-                    }
-                    // Write the remaining buffer.
-                    bw.Write(outbyte, 0, (int)retval);
+                }
+                // Write the remaining buffer.
+                bw.Write(outbyte, 0, (int)retval);
                 bw.Flush();
                 bw.Close();
                 ms.Close();
