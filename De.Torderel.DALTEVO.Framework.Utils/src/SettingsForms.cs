@@ -245,10 +245,9 @@ namespace De.Torderel.DALTEVO.Framework.Utils
                             // which share the switch's scope.
                             bool ctrlSearched = false;
                             string textVal = txBox.Text;
-                            DataRow[] drSettingsTxB = drSettings;
-                            for (int i = 0; i < drSettingsTxB.Length; i++)
+                            for (int i = 0; i < drSettings.Length; i++)
                             {
-                                DataRow drSetting = drSettingsTxB[i];
+                                DataRow drSetting = drSettings[i];
                                 if (drSetting[Convert.ToInt32(SettingSpalten.SetSchluessel)].ToString().ToUpper() == ctrlPath.ToUpper())
                                 {
                                     // The value is written only when it differs, so a row whose
@@ -281,10 +280,9 @@ namespace De.Torderel.DALTEVO.Framework.Utils
                         case _strCheckBox:
                             CheckBox chkbox = (CheckBox)ctrls[cPath[cPath.Length - 1]];
                             ctrlSearched = false;
-                            DataRow[] drSettingsChb = drSettings;
-                            for (int i = 0; i < drSettingsChb.Length; i++)
+                            for (int i = 0; i < drSettings.Length; i++)
                             {
-                                DataRow drSetting = drSettingsChb[i];
+                                DataRow drSetting = drSettings[i];
                                 if (drSetting[Convert.ToInt32(SettingSpalten.SetSchluessel)].ToString().ToUpper() == ctrlPath.ToUpper())
                                 {
                                     // Stored as True or False, the form LoadControlSettings parses
@@ -315,10 +313,9 @@ namespace De.Torderel.DALTEVO.Framework.Utils
                         case _strComboBox:
                             ComboBox cboBox = (ComboBox)ctrls[cPath[cPath.Length - 1]];
                             ctrlSearched = false;
-                            DataRow[] drSettingsCmb = drSettings;
-                            for (int i = 0; i < drSettingsCmb.Length; i++)
+                            for (int i = 0; i < drSettings.Length; i++)
                             {
-                                DataRow drSetting = drSettingsCmb[i];
+                                DataRow drSetting = drSettings[i];
                                 if (drSetting[Convert.ToInt32(SettingSpalten.SetSchluessel)].ToString().ToUpper() == ctrlPath.ToUpper())
                                 {
                                     // The index is stored, not the item text, so restoring only
@@ -350,10 +347,9 @@ namespace De.Torderel.DALTEVO.Framework.Utils
                         case _strRadioButton:
                             RadioButton radBtn = (RadioButton)ctrls[cPath[cPath.Length - 1]];
                             ctrlSearched = false;
-                            DataRow[] drSettingsRad = drSettings;
-                            for (int i = 0; i < drSettingsRad.Length; i++)
+                            for (int i = 0; i < drSettings.Length; i++)
                             {
-                                DataRow drSetting = drSettingsRad[i];
+                                DataRow drSetting = drSettings[i];
                                 // Each RadioButton is a leaf with its own path, so every button of
                                 // a group gets its own True or False row.
                                 if (drSetting[Convert.ToInt32(SettingSpalten.SetSchluessel)].ToString().ToUpper() == ctrlPath.ToUpper())
@@ -438,10 +434,9 @@ namespace De.Torderel.DALTEVO.Framework.Utils
                                 TextBox txBox = (TextBox)ctrls[cPath[cPath.Length - 1]];
                                 bool ctrlSearched = false;
                                 string    textVal = txBox.Text;
-                                DataRow[] drSettingsTxB = drSettings;
-                                for (int i = 0; i < drSettingsTxB.Length; i++)
+                                for (int i = 0; i < drSettings.Length; i++)
                                 {
-                                    DataRow drSetting = drSettingsTxB[i];
+                                    DataRow drSetting = drSettings[i];
                                     if (drSetting[Convert.ToInt32(SettingSpalten.SetSchluessel)].ToString().ToUpper() == ctrlPath.ToUpper())
                                     {
                                         if (drSetting[Convert.ToInt32(SettingSpalten.SetWert)].ToString() != textVal)
@@ -470,10 +465,9 @@ namespace De.Torderel.DALTEVO.Framework.Utils
                             case _strCheckBox:
                                 CheckBox chkbox = (CheckBox)ctrls[cPath[cPath.Length - 1]];
                                 ctrlSearched = false;
-                                DataRow[] drSettingsChb = drSettings;
-                                for (int i = 0; i < drSettingsChb.Length; i++)
+                                for (int i = 0; i < drSettings.Length; i++)
                                 {
-                                    DataRow drSetting = drSettingsChb[i];
+                                    DataRow drSetting = drSettings[i];
                                     if (drSetting[Convert.ToInt32(SettingSpalten.SetSchluessel)].ToString().ToUpper() == ctrlPath.ToUpper())
                                     {
                                         if (drSetting[Convert.ToInt32(SettingSpalten.SetWert)].ToString() != chkbox.Checked.ToString())
@@ -502,10 +496,9 @@ namespace De.Torderel.DALTEVO.Framework.Utils
                             case _strComboBox:
                                 ComboBox cboBox = (ComboBox)ctrls[cPath[cPath.Length - 1]];
                                 ctrlSearched = false;
-                                DataRow[] drSettingsCmb = drSettings;
-                                for (int i = 0; i < drSettingsCmb.Length; i++)
+                                for (int i = 0; i < drSettings.Length; i++)
                                 {
-                                    DataRow drSetting = drSettingsCmb[i];
+                                    DataRow drSetting = drSettings[i];
                                     if (drSetting[Convert.ToInt32(SettingSpalten.SetSchluessel)].ToString().ToUpper() == ctrlPath.ToUpper())
                                     {
                                         if (drSetting[Convert.ToInt32(SettingSpalten.SetWert)].ToString() != cboBox.SelectedIndex.ToString())
@@ -534,10 +527,9 @@ namespace De.Torderel.DALTEVO.Framework.Utils
                             case _strRadioButton:
                                 RadioButton radBtn = (RadioButton)ctrls[cPath[cPath.Length - 1]];
                                 ctrlSearched = false;
-                                DataRow[] drSettingsRad = drSettings;
-                                for (int i = 0; i < drSettingsRad.Length; i++)
+                                for (int i = 0; i < drSettings.Length; i++)
                                 {
-                                    DataRow drSetting = drSettingsRad[i];
+                                    DataRow drSetting = drSettings[i];
                                     if (drSetting[Convert.ToInt32(SettingSpalten.SetSchluessel)].ToString().ToUpper() == ctrlPath.ToUpper())
                                     {
                                         if (drSetting[Convert.ToInt32(SettingSpalten.SetWert)].ToString() != radBtn.Checked.ToString())
