@@ -66,7 +66,7 @@ namespace De.Torderel.DALTEVO.Framework.Utils
         /// </summary>
         public static ConfigDBCompSpec GetPWSSpec()
         {
-            return new ConfigDBCompSpec("P0000028", "Data", "1.0");
+            return new ConfigDBCompSpec(NuKo.PWS_BASIS_ID, "Data", "1.0");
         }
     }
 }
