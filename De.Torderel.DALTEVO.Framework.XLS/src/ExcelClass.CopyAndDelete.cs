@@ -41,12 +41,12 @@ namespace De.Torderel.DALTEVO.Framework.XLS
                 copy_range = myWS.get_Range(strColInsert + "1", strColInsert + "1");
                 // Reading Column of the single cell built from the letters plus "1" turns the
                 // letters into a 1-based number: "C" gives C1 and 3, and "AB" gives AB1 and 28.
-                int iColInsert = (int)copy_range.Column;
+                int iColInsert = copy_range.Column;
 
                 //get from cell
                 ReleaseObject(copy_range);
                 copy_range = myWS.get_Range(strColCopy + "1", strColCopy + "1");
-                int iColCopy = (int)copy_range.Column;
+                int iColCopy = copy_range.Column;
 
                 // Each row and column is passed twice, so start equals end and both the source and
                 // the destination are exactly one cell.
@@ -91,10 +91,10 @@ namespace De.Torderel.DALTEVO.Framework.XLS
             // to row 10 gives an end row of 10 + |3 - 7| = 14. Because of Math.Abs, a reversed
             // source such as rows 7 to 3 still gives a destination that grows downward from
             // iRowInsert.
-            int iRowInsertEnd = iRowInsert + Convert.ToInt32(Math.Abs(iRowCopyStart - iRowCopyEnd));
+            int iRowInsertEnd = iRowInsert + Math.Abs(iRowCopyStart - iRowCopyEnd);
             // Columns work the same way: source columns 2 to 4 inserted at column 6 end at 6 + 2 =
             // 8.
-            int iColInsertEnd = iColInsert + Convert.ToInt32(Math.Abs(iColCopyStart - iColCopyEnd));
+            int iColInsertEnd = iColInsert + Math.Abs(iColCopyStart - iColCopyEnd);
 
             return CopyCells(myWS, iRowCopyStart, iRowCopyEnd, iColCopyStart, iColCopyEnd, iRowInsert, iRowInsertEnd, iColInsert, iColInsertEnd);
         }
@@ -121,22 +121,22 @@ namespace De.Torderel.DALTEVO.Framework.XLS
 
                 //get insert cell
                 copy_range = myWS.get_Range(strColInsert + "1", strColInsert + "1");
-                int iColInsert = (int)copy_range.Column;
+                int iColInsert = copy_range.Column;
 
                 //get copy start cell
                 ReleaseObject(copy_range);
                 copy_range = myWS.get_Range(strColCopyStart + "1", strColCopyStart + "1");
-                int iColCopyStart = (int)copy_range.Column;
+                int iColCopyStart = copy_range.Column;
 
                 //get copy end cell
                 ReleaseObject(copy_range);
                 copy_range = myWS.get_Range(strColCopyEnd + "1", strColCopyEnd + "1");
-                int iColCopyEnd = (int)copy_range.Column;
+                int iColCopyEnd = copy_range.Column;
 
                 // The destination end is worked out as in the numeric seven-argument overload: the
                 // insert start plus the absolute size of the source, so the pasted block has the
                 // same size as the source.
-                result = CopyCells(myWS, iRowCopyStart, iRowCopyEnd, iColCopyStart, iColCopyEnd, iRowInsert, iRowInsert + Convert.ToInt32(Math.Abs(iRowCopyStart - iRowCopyEnd)), iColInsert, iColInsert + Convert.ToInt32(Math.Abs(iColCopyStart - iColCopyEnd)));
+                result = CopyCells(myWS, iRowCopyStart, iRowCopyEnd, iColCopyStart, iColCopyEnd, iRowInsert, iRowInsert + Math.Abs(iRowCopyStart - iRowCopyEnd), iColInsert, iColInsert + Math.Abs(iColCopyStart - iColCopyEnd));
 
                 if (!result.OpSucceeded)
                 {
@@ -173,12 +173,12 @@ namespace De.Torderel.DALTEVO.Framework.XLS
 
                 //get copy start cell
                 copy_range = myWS.get_Range(strColCopyStart + "1", strColCopyStart + "1");
-                int iColCopyStart = (int)copy_range.Column;
+                int iColCopyStart = copy_range.Column;
 
                 //get copy end cell
                 ReleaseObject(copy_range);
                 copy_range = myWS.get_Range(strColCopyEnd + "1", strColCopyEnd + "1");
-                int iColCopyEnd = (int)copy_range.Column;
+                int iColCopyEnd = copy_range.Column;
 
                 // The destination bounds pass through unchanged, and nothing here checks that they
                 // match the size of the source.
@@ -220,22 +220,22 @@ namespace De.Torderel.DALTEVO.Framework.XLS
                 copy_range = myWS.get_Range(strColInsertStart + "1", strColInsertStart + "1");
                 // The destination letters are converted before the source letters, and both pairs
                 // use the same row-1 lookup.
-                int iColInsertStart = (int)copy_range.Column;
+                int iColInsertStart = copy_range.Column;
 
                 //get insert end cell
                 ReleaseObject(copy_range);
                 copy_range = myWS.get_Range(strColInsertEnd + "1", strColInsertEnd + "1");
-                int iColInsertEnd = (int)copy_range.Column;
+                int iColInsertEnd = copy_range.Column;
 
                 //get copy start cell
                 ReleaseObject(copy_range);
                 copy_range = myWS.get_Range(strColCopyStart + "1", strColCopyStart + "1");
-                int iColCopyStart = (int)copy_range.Column;
+                int iColCopyStart = copy_range.Column;
 
                 //get copy end cell
                 ReleaseObject(copy_range);
                 copy_range = myWS.get_Range(strColCopyEnd + "1", strColCopyEnd + "1");
-                int iColCopyEnd = (int)copy_range.Column;
+                int iColCopyEnd = copy_range.Column;
 
                 // Any mismatch between the source and destination sizes is handed to Excel's copy
                 // in the core overload.
@@ -386,11 +386,11 @@ namespace De.Torderel.DALTEVO.Framework.XLS
                 // This uses the same row-1 lookup as the copy overloads to turn each letter into
                 // its column number.
                 copy_range = myWS.get_Range(strColDeleteStart + "1", strColDeleteStart + "1");
-                int iColDeleteStart = (int)copy_range.Column;
+                int iColDeleteStart = copy_range.Column;
 
                 ReleaseObject(copy_range);
                 copy_range = myWS.get_Range(strColDeleteEnd + "1", strColDeleteEnd + "1");
-                int iColDeleteEnd = (int)copy_range.Column;
+                int iColDeleteEnd = copy_range.Column;
 
                 // The numeric overload deletes the columns and logs its own failure. Its result is
                 // checked below and rethrown, so this level logs the failure and adds its prefix

@@ -251,7 +251,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
                 // Recall Method:
                 sb.Append(GetColumnName(nColumnIndex));
             }
-            sb.Append((char)(0x41 + ((ushort)(nRequestedColumnIndex % 26))));
+            sb.Append((char)(0x41 + nRequestedColumnIndex % 26));
 
             return sb.ToString();
         }
@@ -606,7 +606,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
             try
             {
                 myWS.Activate();
-                myRange = (Excel.Range)myWS.Cells[iRowStart, iColStart];
+                myRange = myWS.Cells[iRowStart, iColStart];
                 // Resize uses absolute differences plus one from the start cell, so the block
                 // always grows right and down from (iRowStart, iColStart); callers should pass
                 // start values not above end values. Example rows 2 to 5 and columns 1 to 3 give a

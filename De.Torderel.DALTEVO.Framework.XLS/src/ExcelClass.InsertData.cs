@@ -42,7 +42,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
                 // Both range arguments build the same address, because appending an int and
                 // appending its ToString text give equal strings; with "C" and row 5 this is the
                 // single cell C5, whose Column is 3.
-                cell = (MSExcel.Range)myWS.Cells.Range[strColStart + iRowStart.ToString(), strColStart + iRowStart];
+                cell = myWS.Cells.Range[strColStart + iRowStart.ToString(), strColStart + iRowStart];
                 var iColStart = cell.Column;
 
                 // A failed inner Result is rethrown so that the shared catch below logs it and
@@ -147,7 +147,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
 
                 // The row number is used only to form a valid address; only the Column of the
                 // resulting range is read.
-                cell = (MSExcel.Range)myWS.Cells.Range[strCol + iRow.ToString(), strCol + iRow];
+                cell = myWS.Cells.Range[strCol + iRow.ToString(), strCol + iRow];
                 var iCol = cell.Column;
 
                 // Delegates with the same generic type, so the value reaches the cell unchanged.
@@ -239,7 +239,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
                 myWS.Activate();
 
                 // The starting row forms the address here; any row would return the same Column.
-                cell = (MSExcel.Range)myWS.Cells.Range[strColStart + iRowStart.ToString(), strColStart + iRowStart];
+                cell = myWS.Cells.Range[strColStart + iRowStart.ToString(), strColStart + iRowStart];
                 var iColStart = cell.Column;
 
                 result = this.InsertDataWithColumnHeader(myWS, myData, iRowStart, iColStart);
@@ -278,7 +278,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
                 myWS.Activate();
 
                 // The Cells indexer returns the single cell at that position as a Range.
-                cell = (MSExcel.Range)myWS.Cells[iRow, iCol];
+                cell = myWS.Cells[iRow, iCol];
                 // NoteText receives the comment text, and Missing.Value fills its optional start
                 // and length arguments in the COM call.
                 cell.NoteText(strComment, Missing.Value, Missing.Value);
@@ -311,7 +311,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
             {
                 myWS.Activate();
 
-                cell = (MSExcel.Range)myWS.Cells.Range[strCol + iRow.ToString(), strCol + iRow];
+                cell = myWS.Cells.Range[strCol + iRow.ToString(), strCol + iRow];
                 var iCol = cell.Column;
 
                 // When the inner call fails it has already logged once, so the rethrow below logs
@@ -360,11 +360,11 @@ namespace De.Torderel.DALTEVO.Framework.XLS
                 // Calculation is switched on for the sheet so that the written and copied formulas
                 // are evaluated.
                 myWS.EnableCalculation = true;
-                cellStart = (MSExcel.Range)myWS.Cells[iRowStart, iColStart];
+                cellStart = myWS.Cells[iRowStart, iColStart];
                 // Setting Formula stores the string as a formula, so it needs the leading equals
                 // sign and formula syntax in the form the Formula property accepts.
                 cellStart.Formula = strFormula;
-                cellOrigin = (MSExcel.Range)myWS.Cells[iRowStart, iColStart];
+                cellOrigin = myWS.Cells[iRowStart, iColStart];
                 // Resize takes a row count and a column count: rows 2 to 4 and columns 3 to 3 give
                 // Resize[3, 1], a block of three rows in column C starting at row 2.
                 cellEnd = cellOrigin.Resize[Math.Abs(iRowEnd - iRowStart) + 1, Math.Abs(iColEnd - iColStart) + 1];
@@ -409,13 +409,13 @@ namespace De.Torderel.DALTEVO.Framework.XLS
 
                 // Only Column is read from this range, so the row in the address has no effect on
                 // the result.
-                cell = (MSExcel.Range)myWS.Cells.Range[strColStart + iRowStart.ToString(), strColStart + iRowStart];
+                cell = myWS.Cells.Range[strColStart + iRowStart.ToString(), strColStart + iRowStart];
                 var iColStart = cell.Column;
 
                 // The cell variable is reused for the end column, so the first range is released
                 // before it is replaced.
                 ReleaseObject(cell);
-                cell = (MSExcel.Range)myWS.Cells.Range[strColEnd + iRowStart.ToString(), strColEnd + iRowStart];
+                cell = myWS.Cells.Range[strColEnd + iRowStart.ToString(), strColEnd + iRowStart];
                 var iColEnd = cell.Column;
 
                 result = this.InsertFormula(myWS, strFormula, iRowStart, iRowEnd, iColStart, iColEnd);
@@ -481,7 +481,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
 
                 // Row 1 forms the address only so that the letter can be resolved; the sum itself
                 // is written into iRowEnterSum.
-                cell = (MSExcel.Range)myWS.Cells.Range[strColEnterSum + "1", strColEnterSum + "1"];
+                cell = myWS.Cells.Range[strColEnterSum + "1", strColEnterSum + "1"];
                 var iColEnterSum = cell.Column;
 
                 result = this.InsertFormulaSum(myWS, iRowStartSum, iRowEndSum, strColStartSum, strColEndSum, iRowEnterSum, iColEnterSum, bGerman);
@@ -607,7 +607,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
 
                 // With "D" the address is D1, whose Column is 4; the bBefore choice is made later
                 // by the integer overload.
-                cell = (MSExcel.Range)myWS.Cells.Range[strColStart + "1", strColStart + "1"];
+                cell = myWS.Cells.Range[strColStart + "1", strColStart + "1"];
                 int iColStart = cell.Column;
 
                 result = this.InsertColumn(myWS, iColStart, iColCount, bBefore);

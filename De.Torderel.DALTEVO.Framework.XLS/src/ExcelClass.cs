@@ -172,7 +172,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
                     // Positional Open arguments: the file name, UpdateLinks left at its default,
                     // ReadOnly false, and every further option left at its default through
                     // Missing.Value.
-                    myWB = (Excel.Workbook)_myExcel.Application.Workbooks.Open(strFilePath, Missing.Value, false, Missing.Value, Missing.Value,
+                    myWB = _myExcel.Application.Workbooks.Open(strFilePath, Missing.Value, false, Missing.Value, Missing.Value,
                         Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value);
                     // Makes the opened workbook the application's active workbook before it is
                     // returned.
@@ -212,7 +212,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
                     // The same call as in the one-argument overload, except that the third
                     // position carries bReadOnly and the fifth carries the password used to open a
                     // protected file.
-                    myWB = (Excel.Workbook)_myExcel.Application.Workbooks.Open(strFilePath, Missing.Value, bReadOnly, Missing.Value, strPassword,
+                    myWB = _myExcel.Application.Workbooks.Open(strFilePath, Missing.Value, bReadOnly, Missing.Value, strPassword,
                         Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value);
                     myWB.Activate();
                 }
@@ -263,7 +263,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
                     {
                         // Adds a blank workbook, which exists only in the session until
                         // SaveWorkbookAs writes it to strPath combined with strFileName.
-                        myWB = (Excel.Workbook)_myExcel.Application.Workbooks.Add(Missing.Value);
+                        myWB = _myExcel.Application.Workbooks.Add(Missing.Value);
                         result = SaveWorkbookAs(myWB, strPath, strFileName);
                         if (!result.OpSucceeded)
                         {
