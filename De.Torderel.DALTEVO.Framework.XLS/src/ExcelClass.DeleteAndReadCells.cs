@@ -82,7 +82,6 @@ namespace De.Torderel.DALTEVO.Framework.XLS
             try
             {
                 myWS.Activate();
-                range = null;
                 if (bShiftUp)
                 {
                     // The two corner cells define the block, so several rows and columns can be

@@ -111,8 +111,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
             }
             catch (Exception ex)
             {
-                var msg = (this.GetType().Name.Equals("String") ? this.ToString() : this.GetType().Name) + " " + "InsertData<T>: " + ex.Message;
-                LoggingService.Log(LogLevelEnum.Error, msg);
+                LoggingService.Log(LogLevelEnum.Error, (this.GetType().Name.Equals("String") ? this.ToString() : this.GetType().Name) + " " + "InsertData<T>: " + ex.Message);
                 result.ErrMsg = "InsertData: " + "Error while trying to insert generic data. " + ex.Message;
                 result.OpSucceeded = false;
             }
@@ -451,10 +450,9 @@ namespace De.Torderel.DALTEVO.Framework.XLS
                                        int iColEnterSum,
                                        bool bGerman)
         {
-            var strFormula = "";
             // With start "B" and row 2, end "B" and row 10, the formula becomes =Sum(B2:B10); the
             // row numbers are appended without any check on their order.
-            strFormula = "=Sum(" + strColStartSum + iRowStartSum.ToString() + ":" + strColEndSum + iRowEndSum.ToString() + ")";
+            var strFormula = "=Sum(" + strColStartSum + iRowStartSum.ToString() + ":" + strColEndSum + iRowEndSum.ToString() + ")";
             // Passing the target row and column as both start and end makes the block one cell, so
             // Resize[1, 1] copies the formula onto its own cell.
             return this.InsertFormula(myWS, strFormula, iRowEnterSum, iRowEnterSum, iColEnterSum, iColEnterSum);
