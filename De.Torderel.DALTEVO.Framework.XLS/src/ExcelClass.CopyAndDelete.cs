@@ -376,7 +376,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
         public Result DeleteColumn(Worksheet myWS, string strColDeleteStart, string strColDeleteEnd)
         {
             Result result = new Result(false, string.Empty);
-            Range copy_range = null;
+            Range column_range = null;
 
             try
             {
@@ -385,12 +385,12 @@ namespace De.Torderel.DALTEVO.Framework.XLS
 
                 // This uses the same row-1 lookup as the copy overloads to turn each letter into
                 // its column number.
-                copy_range = myWS.get_Range(strColDeleteStart + "1", strColDeleteStart + "1");
-                int iColDeleteStart = copy_range.Column;
+                column_range = myWS.get_Range(strColDeleteStart + "1", strColDeleteStart + "1");
+                int iColDeleteStart = column_range.Column;
 
-                ReleaseObject(copy_range);
-                copy_range = myWS.get_Range(strColDeleteEnd + "1", strColDeleteEnd + "1");
-                int iColDeleteEnd = copy_range.Column;
+                ReleaseObject(column_range);
+                column_range = myWS.get_Range(strColDeleteEnd + "1", strColDeleteEnd + "1");
+                int iColDeleteEnd = column_range.Column;
 
                 // The numeric overload deletes the columns and logs its own failure. Its result is
                 // checked below and rethrown, so this level logs the failure and adds its prefix
@@ -410,7 +410,7 @@ namespace De.Torderel.DALTEVO.Framework.XLS
             }
             finally
             {
-                ReleaseObject(copy_range);
+                ReleaseObject(column_range);
             }
             return result;
         }
