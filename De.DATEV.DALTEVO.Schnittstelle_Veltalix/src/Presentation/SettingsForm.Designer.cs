@@ -70,24 +70,24 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Presentation
         /// <returns></returns>
         private List<KeyValuePair<int, string>> BuildAbrSystemListOnlyForKey(int abrSystemKey)
         {
-            Dictionary<int, string> kvp = new Dictionary<int, string>();
+            Dictionary<int, string> abrDict = new Dictionary<int, string>();
 
             if (Common.LodasInstalled == true && abrSystemKey == 0)
             {
-                kvp.Add(0, "LODAS");
+                abrDict.Add(0, "LODAS");
             }
 
             if (Common.LugInstalled == true && abrSystemKey == 1)
             {
-                kvp.Add(1, "Lohn und Gehalt");
+                abrDict.Add(1, "Lohn und Gehalt");
             }
 
-            List<KeyValuePair<int, string>> _test = new List<KeyValuePair<int, string>>();
-            foreach (KeyValuePair<int, string> item in kvp)
+            List<KeyValuePair<int, string>> abrSystemList = new List<KeyValuePair<int, string>>();
+            foreach (KeyValuePair<int, string> item in abrDict)
             {
-                _test.Add(new KeyValuePair<int, string>(item.Key, item.Value));
+                abrSystemList.Add(new KeyValuePair<int, string>(item.Key, item.Value));
             }
-            return _test;
+            return abrSystemList;
         }
 
         #endregion Initialization
@@ -465,8 +465,8 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Presentation
             {
                 e.DrawBackground();
                 Graphics g = e.Graphics;
-                using (System.Drawing.Brush _foregroundColor = ((e.State & DrawItemState.Selected) == DrawItemState.Selected) ? new SolidBrush(torderelColor) : new SolidBrush(e.BackColor))
-                    g.FillRectangle(_foregroundColor, e.Bounds);
+                using (System.Drawing.Brush backgroundBrush = ((e.State & DrawItemState.Selected) == DrawItemState.Selected) ? new SolidBrush(torderelColor) : new SolidBrush(e.BackColor))
+                    g.FillRectangle(backgroundBrush, e.Bounds);
 
                 e.Graphics.DrawString(((KeyValuePair<int, string>)this.listVerfuegbareLA.Items[e.Index]).Value, e.Font, Brushes.Black, e.Bounds, StringFormat.GenericDefault);
                 e.DrawFocusRectangle();
@@ -485,8 +485,8 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Presentation
             {
                 e.DrawBackground();
                 Graphics g = e.Graphics;
-                using (System.Drawing.Brush _foregroundColor = ((e.State & DrawItemState.Selected) == DrawItemState.Selected) ? new SolidBrush(torderelColor) : new SolidBrush(e.BackColor))
-                    g.FillRectangle(_foregroundColor, e.Bounds);
+                using (System.Drawing.Brush backgroundBrush = ((e.State & DrawItemState.Selected) == DrawItemState.Selected) ? new SolidBrush(torderelColor) : new SolidBrush(e.BackColor))
+                    g.FillRectangle(backgroundBrush, e.Bounds);
 
                 e.Graphics.DrawString(((KeyValuePair<int, string>)this.listBerueckLA.Items[e.Index]).Value, e.Font, Brushes.Black, e.Bounds, StringFormat.GenericDefault);
                 e.DrawFocusRectangle();
