@@ -104,23 +104,23 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Business
                     exportRow.Vorname = r.Vorname;
                     exportRow.Name = r.Familienname;
 
-                    var vorName = r.Vorname.Length;
-                    var famName = r.Familienname.Length;
+                    var vorNameLength = r.Vorname.Length;
+                    var famNameLength = r.Familienname.Length;
 
                     // Chooses the printed name line by length. 'Anna' (4) and 'Schmidt' (7) sum to
                     // 11 and give 'Anna Schmidt'. A 12-letter first name with a 15-letter surname
                     // sums to 27, so the initial form is used: 'M. ' plus the surname, 18
                     // characters in all. A 20-letter surname is printed alone. From 21 letters on,
                     // the flag is raised and AufdruckZeile1 is not set in this pass.
-                    if ((vorName + famName) <= 19) // Vorname + ' ' + Familienname <= 20
+                    if ((vorNameLength + famNameLength) <= 19) // Vorname + ' ' + Familienname <= 20
                     {
                         exportRow.AufdruckZeile1 = r.Vorname + " " + r.Familienname;
                     }
-                    else if (famName <= 17) // Vorname[0] + ". " + Familienname <= 20
+                    else if (famNameLength <= 17) // Vorname[0] + ". " + Familienname <= 20
                     {
                         exportRow.AufdruckZeile1 = r.Vorname.Substring(0, 1) + ". " + r.Familienname;
                     }
-                    else if (famName <= 20) // Familienname <= 20
+                    else if (famNameLength <= 20) // Familienname <= 20
                     {
                         exportRow.AufdruckZeile1 = r.Familienname;
                     }
@@ -254,20 +254,20 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Business
                     exportRow.Vorname = r.Vorname;
                     exportRow.Name = r.Familienname;
 
-                    var vorName = r.Vorname.Length;
-                    var famName = r.Familienname.Length;
+                    var vorNameLength = r.Vorname.Length;
+                    var famNameLength = r.Familienname.Length;
 
                     // Applies the same name-line rules as above; a 22-letter surname, for example,
                     // raises aufdruckZeile1TooLong and leaves the line unset.
-                    if ((vorName + famName) <= 19) // Vorname + ' ' + Familienname <= 20
+                    if ((vorNameLength + famNameLength) <= 19) // Vorname + ' ' + Familienname <= 20
                     {
                         exportRow.AufdruckZeile1 = r.Vorname + " " + r.Familienname;
                     }
-                    else if (famName <= 17) // Vorname[0] + ". " + Familienname <= 20
+                    else if (famNameLength <= 17) // Vorname[0] + ". " + Familienname <= 20
                     {
                         exportRow.AufdruckZeile1 = r.Vorname.Substring(0, 1) + ". " + r.Familienname;
                     }
-                    else if (famName <= 20) // Familienname <= 20
+                    else if (famNameLength <= 20) // Familienname <= 20
                     {
                         exportRow.AufdruckZeile1 = r.Familienname;
                     }
