@@ -780,7 +780,7 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Data
         /// </summary>
         public DataTable GetDistinctPnrLug()
         {
-            var tableLodas = new DataTable();
+            var tableLug = new DataTable();
             try
             {
                 var query = "SELECT DISTINCT Mitarbeiternummer FROM [DATEV].[u_daltevo_DatenLuG] ORDER BY [Mitarbeiternummer] ";
@@ -788,7 +788,7 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Data
                 using (var fillCommand = new SqlCommand(query, _sqlCon))
                 {
                     using (var dr = fillCommand.ExecuteReader())
-                        tableLodas.Load(dr);
+                        tableLug.Load(dr);
                 }
             }
             catch (Exception e)
@@ -798,7 +798,7 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Data
                 LoggingService.Log(LogLevelEnum.Error, error);
                 throw new Exception(error);
             }
-            return tableLodas;
+            return tableLug;
         }
 
         /// <summary>

@@ -272,16 +272,16 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Presentation
       {
          GuiComboboxHelper combo = new GuiComboboxHelper();
          BindingSource binder = new BindingSource();
-         AppDataSet.BeraterMandantDataTable lghList = new AppDataSet.BeraterMandantDataTable(); 
+         AppDataSet.BeraterMandantDataTable beraterMandantTable;
 
          KeyValuePair<Int32, String> selected = (KeyValuePair<Int32, String>)this.cboAbrSystem.SelectedItem;
          switch (selected.Key)
          {
             case 0:
-               lghList = combo.BuildConsultantClientListLodasDt();
+               beraterMandantTable = combo.BuildConsultantClientListLodasDt();
                break;
             case 1:
-               lghList = combo.BuildConsultantClientListLugDt();
+               beraterMandantTable = combo.BuildConsultantClientListLugDt();
                break;
             default:
                MessageBox.Show(
@@ -293,9 +293,9 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Presentation
 
          // Dropping the ID column makes the first three remaining columns the ones used below for
          // the display text and for search.
-         lghList.Columns.Remove(lghList.Columns["ID"]);
+         beraterMandantTable.Columns.Remove(beraterMandantTable.Columns["ID"]);
          // Setting a convenient source of the FilterableComboBox for the user to choose Berater and Mandat
-         binder.DataSource = lghList;
+         binder.DataSource = beraterMandantTable;
          this.cboBeraterMandant.DataSource = binder; 
          this.cboBeraterMandant.ColumnHeadersVisible = true;
          this.cboBeraterMandant.SelectionBackColor = datevColor;
@@ -306,7 +306,7 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Presentation
 
          // The display text joins these three columns with " / ". That text is what the
          // placeholder checks elsewhere compare against.
-         string[] columns = {lghList.Columns[0].ColumnName, lghList.Columns[1].ColumnName, lghList.Columns[2].ColumnName};
+         string[] columns = {beraterMandantTable.Columns[0].ColumnName, beraterMandantTable.Columns[1].ColumnName, beraterMandantTable.Columns[2].ColumnName};
 
          this.cboBeraterMandant.SetDisplayMembers( columns, " / " );
 
