@@ -4,7 +4,6 @@
  * the result.
  */
 using System;
-using System.Data;
 using De.Torderel.DALTEVO.Framework.Utils;
 using De.DATEV.DALTEVO.Schnittstelle_Veltalix.Data;
 
@@ -20,20 +19,17 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Business
         /// <param name="nachberechnungBeachten">True, when value should be declared.</param>
         public void ImportDataFromLugToLocal(int bnr, int mnr, int monat, int jahr, bool nachberechnungBeachten)
         {
-            var dateTo = "";
-
             // The date is the last day of the month, so February 2024 gives '20240229'. A month
             // outside 1–12 throws from DateTime before any query runs.
             var endDayOfmonth = new DateTime(jahr, monat, DateTime.DaysInMonth(jahr, monat));
-            dateTo = endDayOfmonth.ToString("yyyyMMdd");
+            var dateTo = endDayOfmonth.ToString("yyyyMMdd");
 
             var lugDataContext = new LugDataContext();
             var appDataContext = new AppDataContext();
 
-            var lugData = new DataTable();
             // Errors from the query are thrown by LugDataContext itself; only the bulk copy is
             // wrapped here.
-            lugData = lugDataContext.GetDataFromLugDb(bnr, mnr, dateTo, nachberechnungBeachten);
+            var lugData = lugDataContext.GetDataFromLugDb(bnr, mnr, dateTo, nachberechnungBeachten);
             try
             {
                 appDataContext.BulkCopyLugDataTable(lugData);

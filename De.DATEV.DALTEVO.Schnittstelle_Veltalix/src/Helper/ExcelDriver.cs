@@ -241,8 +241,7 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Helper
 
             // For a multi-cell range Excel returns a 1-based array, so callers index from [1,1],
             // not [0,0].
-            object[,] values = range.Value;
-            return values;
+            return range.Value;
         }
 
 

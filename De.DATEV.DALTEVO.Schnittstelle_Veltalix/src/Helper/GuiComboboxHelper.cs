@@ -88,9 +88,8 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Helper
 
         public Data.AppDataSet.BeraterMandantDataTable BuildConsultantClientListLodasDt()
         {
-            Data.AppDataSet.BeraterMandantDataTable cltListLodasDt = new Data.AppDataSet.BeraterMandantDataTable();
             Data.LodasDataContext context = new Data.LodasDataContext();
-            cltListLodasDt = context.GetPairOfConsultantClientLod();
+            Data.AppDataSet.BeraterMandantDataTable cltListLodasDt = context.GetPairOfConsultantClientLod();
             for (int i = 0; i < cltListLodasDt.Count; ++i)
             {
                 Data.AppDataSet.BeraterMandantRow row = (Data.AppDataSet.BeraterMandantRow)cltListLodasDt.Rows[i];
@@ -111,9 +110,8 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Helper
 
         public Data.AppDataSet.BeraterMandantDataTable BuildConsultantClientListLugDt()
         {
-            Data.AppDataSet.BeraterMandantDataTable cltListLugDt = new Data.AppDataSet.BeraterMandantDataTable();
             Data.LugDataContext context = new Data.LugDataContext();
-            cltListLugDt = context.GetPairOfConsultantClientLug();
+            Data.AppDataSet.BeraterMandantDataTable cltListLugDt = context.GetPairOfConsultantClientLug();
             for (int i = 0; i < cltListLugDt.Count; ++i)
             {
                 Data.AppDataSet.BeraterMandantRow row = (Data.AppDataSet.BeraterMandantRow)cltListLugDt.Rows[i];

@@ -499,8 +499,8 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Presentation
          if (this._bnr != -1 && this._mnr != -1)
          {
             this.dateAbrechnung.Enabled = true;
-            System.Data.DataTable abrechnungsstand = new System.Data.DataTable();
-            DateTime abrechnungsstandDateTime = new DateTime();
+            System.Data.DataTable abrechnungsstand;
+            DateTime abrechnungsstandDateTime;
 
             try
             {

@@ -44,9 +44,9 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Helper.Rz
                 _datenRzWrapper.Month = monatVon;
                 _datenRzWrapper.Year = jahr;
 
-                Result res = new Result();
+                Result res;
 
-                string config = string.Empty;
+                string config;
 
                 // Omitted end values repeat the start values, e.g. monatVon 5 with no monatBis
                 // requests months 5 to 5.
