@@ -439,7 +439,7 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Presentation
       private void EnableControls()
       {
          this.pbRzQuery.Value = 0;
-         this.SetProgressPictureText(0);
+         this.SetProgressPictureText(this._progressMinimum);
          this.mi_ExtrasEinstellungen.Enabled = true;
          this.cboAbrSystem.Enabled = true;
          this.cboBeraterMandant.Enabled = true;

@@ -501,7 +501,7 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Presentation
         /// </summary>
         private void listVerfuegbareLA_MeasureItem(object sender, MeasureItemEventArgs e)
         {
-            e.ItemHeight = this.listVerfuegbareLA.Font.Height + 0;
+            e.ItemHeight = this.listVerfuegbareLA.Font.Height;
         }
 
         /// <summary>
@@ -509,7 +509,7 @@ namespace De.DATEV.DALTEVO.Schnittstelle_Veltalix.Presentation
         /// </summary>
         private void listBerueckLA_MeasureItem(object sender, MeasureItemEventArgs e)
         {
-            e.ItemHeight = this.listBerueckLA.Font.Height + 0;
+            e.ItemHeight = this.listBerueckLA.Font.Height;
         }
 
         #endregion Listbox Handling
