@@ -45,8 +45,8 @@ namespace De.Torderel.DALTEVO.Framework.LAUD
             // at least two words.
             StringBuilder val = new StringBuilder("ab Mon.");
             String abrMon = lines[row].Substring(col, len - 2).Trim();
-            String abrMythreeLetr = lines[row].Substring(col + 2, 2).Trim();
-            if (lines[row2].Substring(col2, len2).Trim().Split(new char[]{' '})[1].Substring(2).Equals(abrMythreeLetr))
+            String abrJahr = lines[row].Substring(col + 2, 2).Trim();
+            if (lines[row2].Substring(col2, len2).Trim().Split(new char[]{' '})[1].Substring(2).Equals(abrJahr))
                 val.Append(abrMon);
             else
                 val.Append("01");
