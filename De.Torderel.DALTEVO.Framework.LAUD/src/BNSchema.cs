@@ -217,7 +217,7 @@ namespace De.Torderel.DALTEVO.Framework.LAUD
 
       // Every section element anywhere in the schema is visited in document order, so each array
       // keeps the schema's order.
-      foreach (XElement section in (from element in schema.Descendants("section") select element))
+      foreach (XElement section in schema.Descendants("section"))
       {
         List<ValueMap> lvm;
         Conditions conditions;
@@ -265,9 +265,9 @@ namespace De.Torderel.DALTEVO.Framework.LAUD
         // A single section adds every condition and value map once, exactly as written.
         if (itemOccurence.Equals("single"))
         {
-          foreach (XElement condition in (from element in section.Descendants("condition") select element))
+          foreach (XElement condition in section.Descendants("condition"))
             conditions.Add(condition, _ciLanguage);
-          foreach (XElement valueMap in (from element in section.Descendants("value-map") select element)) 
+          foreach (XElement valueMap in section.Descendants("value-map")) 
             AddValueMap(lvm, valueMap);
         }
         else if (itemOccurence.Equals("multiple_lines"))
@@ -279,7 +279,7 @@ namespace De.Torderel.DALTEVO.Framework.LAUD
 
           // The query is lazy but yields the same elements on every pass, and the loop below edits
           // their attributes in place.
-          IEnumerable<XElement> conds = from element in section.Descendants("condition") select element;
+          IEnumerable<XElement> conds = section.Descendants("condition");
           for (int lIndex = lineStart; lIndex <= lineEnd; lIndex++)
           {
             foreach (XElement condition in conds)
@@ -297,7 +297,7 @@ namespace De.Torderel.DALTEVO.Framework.LAUD
               conditions.Add(condition, _ciLanguage);
             }
           }
-          IEnumerable<XElement> maps = from element in section.Descendants("value-map") select element;
+          IEnumerable<XElement> maps = section.Descendants("value-map");
           for (int lIndex = lineStart; lIndex <= lineEnd; lIndex++)
           {
             foreach (XElement valueMap in maps)
@@ -318,9 +318,9 @@ namespace De.Torderel.DALTEVO.Framework.LAUD
         }
         else if (itemOccurence.Equals("multiple_pages"))
         {
-          foreach (XElement condition in (from element in section.Descendants("condition") select element))
+          foreach (XElement condition in section.Descendants("condition"))
               conditions.Add(condition, _ciLanguage);
-          foreach (XElement valueMap in (from element in section.Descendants("value-map") select element))
+          foreach (XElement valueMap in section.Descendants("value-map"))
             AddValueMap(lvm, valueMap);
         }
       }
@@ -336,7 +336,7 @@ namespace De.Torderel.DALTEVO.Framework.LAUD
       List<Sum> sms = new List<Sum>();
       // Sum elements are read from the whole schema rather than per section, and each needs name,
       // table, base and field-id attributes.
-      foreach (XElement sum in (from element in schema.Descendants("sum") select element))
+      foreach (XElement sum in schema.Descendants("sum"))
         sms.Add(new Sum(sum));
       sumMaps = sms.ToArray();
     }
