@@ -297,10 +297,9 @@ namespace De.Torderel.DALTEVO.Framework.LAUD
                     for (cnt = 0; cnt < BNSchema.BN1ValueMaps.Length; cnt++)
                     {
                         ValueMap vmObj = BNSchema.BN1ValueMaps[cnt];
-                        string actVal = null;
                         // The key fields taken here also tag every line row below, so BN1 must be
                         // read before the pages are scanned.
-                        actVal = vmObj.Value(oPageList[0].Lines, BNSchema.BN1Conditions);
+                        string actVal = vmObj.Value(oPageList[0].Lines, BNSchema.BN1Conditions);
 
                         switch (vmObj.Name)
                         {
@@ -325,9 +324,8 @@ namespace De.Torderel.DALTEVO.Framework.LAUD
                     for (cnt = 0; cnt < BNSchema.BN2ValueMaps.Length; cnt++)
                     {
                         ValueMap vmObj = BNSchema.BN2ValueMaps[cnt];
-                        string actVal = null;
                         // For a one-page payslip the last page is the first page.
-                        actVal = vmObj.Value(oPageList[oPageList.Length - 1].Lines, BNSchema.BN2Conditions);
+                        string actVal = vmObj.Value(oPageList[oPageList.Length - 1].Lines, BNSchema.BN2Conditions);
 
                         lBN.Add(actVal);
                     }
@@ -338,8 +336,7 @@ namespace De.Torderel.DALTEVO.Framework.LAUD
                         for (int z = 0; z < BNSchema.BN3ValueMaps.Length; z++)
                         {
                             ValueMap vmObj = BNSchema.BN3ValueMaps[z];
-                            string actVal = null;
-                            actVal = vmObj.Value(oPageList[cnt].Lines, BNSchema.BN3Conditions);
+                            string actVal = vmObj.Value(oPageList[cnt].Lines, BNSchema.BN3Conditions);
 
                             // BN3 values with the same name are merged across pages, and the first
                             // page's value is stored as read. Later decimal values are added as
