@@ -48,11 +48,10 @@ namespace De.Torderel.DALTEVO.Framework.LAUD
                     sb.Append(".");
                     sb.Append(v.Substring(2, 2));
 
-                    System.DateTime actual = System.DateTime.Now;
                     int year = System.Convert.ToInt32(v.Substring(4));
                     // The century pivot is the current two-digit year plus 10: with a current year
                     // ending in 20, a two-digit year of 31 gets "19" and 30 gets "20".
-                    if (actual.Year % 100 + 10 < year)
+                    if (System.DateTime.Now.Year % 100 + 10 < year)
                     { sb.Append(".19"); }
                     else
                     { sb.Append(".20"); }

@@ -39,7 +39,6 @@ namespace De.Torderel.DALTEVO.Framework.LAUD
             String val = GetText(lines);
             if (val == null || val.Trim() == String.Empty)
                 return null;
-            String[] words = val.Trim().Split(new char[] { ' ' });
             StringBuilder sb = new StringBuilder();
             // MM.YYYY returns the field text untrimmed; MM/YYYY replaces the third character with
             // a dot, so 05/2023 becomes 05.2023. Positions count from the start of the untrimmed
