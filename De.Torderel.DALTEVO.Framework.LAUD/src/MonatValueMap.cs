@@ -46,10 +46,10 @@ namespace De.Torderel.DALTEVO.Framework.LAUD
             switch (_ciLanguage.ThreeLetterISOLanguageName) 
             {
                 case "eng":
-                    mth = Convert.ToInt32((MonateEnglish)Enum.Parse(typeof(MonateEnglish), words[0].Substring(0,3)));
+                    mth = Convert.ToInt32(Enum.Parse(typeof(MonateEnglish), words[0].Substring(0,3)));
                     break;
                 default:
-                    mth = Convert.ToInt32((MonateDeutsch)Enum.Parse(typeof(MonateDeutsch), words[0].Substring(0, 3)));
+                    mth = Convert.ToInt32(Enum.Parse(typeof(MonateDeutsch), words[0].Substring(0, 3)));
                     break;
             }
             newVal.Append(mth < 10 ? "0" + mth.ToString() + "." : mth.ToString() + ".");
