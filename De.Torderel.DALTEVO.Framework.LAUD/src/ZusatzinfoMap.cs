@@ -58,11 +58,11 @@ namespace De.Torderel.DALTEVO.Framework.LAUD
                 String val = GetText(lines);
                 if (val != null)
                 {
-                    int ind = val.IndexOf(this.ind);
-                    if (ind >= 0)
+                    int pos = val.IndexOf(ind);
+                    if (pos >= 0)
                     {
                         row = r;
-                        return col2 + ind + 1 + len2 > val.Length ? null : val.Substring(col2 + ind + 1, len2).TrimStart(new char[] { });
+                        return col2 + pos + 1 + len2 > val.Length ? null : val.Substring(col2 + pos + 1, len2).TrimStart();
                     }
                 }
                 row = row + 1;
