@@ -32,7 +32,7 @@ namespace De.Torderel.DALTEVO.Framework.LAUD
             }
 
             if (!string.IsNullOrEmpty(strSourceValue))
-            { return base.ExtractBN(strSourceValue.Replace(new string('\r', 1), string.Empty)); }
+            { return base.ExtractBN(strSourceValue.Replace("\r", string.Empty)); }
             
             return null;
         }
