@@ -121,7 +121,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
                         Version = xOrder.GetAttribute("version"),
                         Filter = xOrder.GetAttribute("filter"),
                         TimeStamp = NullIfEmpty(xOrder.GetAttribute("timestamp")),
-                        FqReponseFilename = NullIfEmpty(xOrder.GetAttribute("responsefilename")),
+                        FqResponseFilename = NullIfEmpty(xOrder.GetAttribute("responsefilename")),
                         FqResponseDBKey = NullIfEmpty(xOrder.GetAttribute("responsefilename"))
                     };
                     foreach (XmlElement xField in xOrder.ChildNodes)

@@ -158,8 +158,8 @@ namespace De.Torderel.DALTEVO.Framework.RZ
 
         public string FqResponseFilename
         {
-            get { return _rzOrderDef.FqReponseFilename; }
-            set { _rzOrderDef.FqReponseFilename = value; }
+            get { return _rzOrderDef.FqResponseFilename; }
+            set { _rzOrderDef.FqResponseFilename = value; }
         }
 
         public string FqResponseDBKey

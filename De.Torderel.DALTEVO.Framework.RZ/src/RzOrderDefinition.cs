@@ -156,7 +156,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
         /// <summary>
         /// RzOrder exposes this as FqResponseFilename.
         /// </summary>
-        public string FqReponseFilename
+        public string FqResponseFilename
         {
             get { return _fqResponseFilename; }
             set { _fqResponseFilename = value; }
