@@ -1014,7 +1014,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
                     string strTemp = myChunk.Get(DatenRZAbstract._chFirstSep);
 
                     //Überprüft, ob der übernommene Chunk das KZF/Werte-Trennzeichen enthällt
-                    if (strTemp.Contains('ý'))
+                    if (strTemp.Contains(_chZusatzZeichen))
                     {
                         lstPersons.Add(strTemp);
                     }
@@ -1039,10 +1039,10 @@ namespace De.Torderel.DALTEVO.Framework.RZ
                         // lstKZFs collects the groups of every outer chunk into one list, so the
                         // index j below runs over all groups of the answer rather than per outer
                         // chunk. Each group must contain 'ú'.
-                        string strTemp = myChunk.Get('ý');
+                        string strTemp = myChunk.Get(_chZusatzZeichen);
 
                         //Überprüft, ob der übernommene Chunk das KZF/Werte-Trennzeichen enthällt
-                        if (strTemp.Contains('ú'))
+                        if (strTemp.Contains(_chSecondSep))
                         {
                             lstKZFs.Add(strTemp);
                         }
@@ -1059,7 +1059,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
                 for (int j = 0; j < lstKZFs.Count; j++)
                 {
                     //Das Trennzeichen wird ersetzt
-                    lstKZFs[j] = lstKZFs[j].Replace('ý'.ToString(), "");
+                    lstKZFs[j] = lstKZFs[j].Replace(_chZusatzZeichen.ToString(), "");
 
 
                     List<string> lstKzfValues = new List<string>();
@@ -1073,9 +1073,9 @@ namespace De.Torderel.DALTEVO.Framework.RZ
 
                     while (myChunk.Remaining > 0)
                     {
-                        string strTemp = myChunk.Get('ú');
+                        string strTemp = myChunk.Get(_chSecondSep);
                         //Überprüft, ob der übernommene Chunk das Ende der KZFs enthällt
-                        if (strTemp.Contains('ÿ'))
+                        if (strTemp.Contains(_chThirdSep))
                         {
                             lstKzfValues.Add(strTemp);
                         }
@@ -1112,7 +1112,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
                         string strKZF = "";
 
                         //Der richtige Wert wird mit dem Schlüssel markiert
-                        entry.Value[j] += 'ÿ';
+                        entry.Value[j] += _chThirdSep;
 
                         // With 'ÿ' appended, the entry "K1ÿA" becomes "K1ÿAÿ" and yields K1 and A,
                         // and the pending-identifier rule from SaveDataBPCN stores A under K1.
@@ -1125,7 +1125,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
 
                         while (myChunk.Remaining > 0)
                         {
-                            strKZFTemp = myChunk.Get('ÿ');
+                            strKZFTemp = myChunk.Get(_chThirdSep);
 
                             //Wenn ein Key gefunden wurde und die Variable "strKZF" leer noch ist, wertet es den gefundenen Key als der richtige Key aus
                             if (dictKZFWithValues.ContainsKey(strKZFTemp) && strKZF == "")
@@ -1302,7 +1302,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
                     string strTemp = myChunk.Get(DatenRZAbstract._chFirstSep);
 
                     //Überprüft, ob der übernommene Chunk das KZF/Werte-Trennzeichen enthällt
-                    if (strTemp.Contains('ý'))
+                    if (strTemp.Contains(_chZusatzZeichen))
                     {
                         lstPersons.Add(strTemp);
                     }
@@ -1324,10 +1324,10 @@ namespace De.Torderel.DALTEVO.Framework.RZ
                     //strData wird am Anfang der While-Schleife nicht geändert! Es wird ein Trennzeichen benutzt, der händisch ersetzt wird
                     while (myChunk.Remaining > 0)
                     {
-                        string strTemp = myChunk.Get('ý');
+                        string strTemp = myChunk.Get(_chZusatzZeichen);
 
                         //Überprüft, ob der übernommene Chunk das KZF/Werte-Trennzeichen enthällt
-                        if (strTemp.Contains('ú'))
+                        if (strTemp.Contains(_chSecondSep))
                         {
                             // As in SaveData(byte[]), groups from all outer chunks share one list
                             // and one running index.
@@ -1344,7 +1344,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
                 for (int j = 0; j < lstKZFs.Count; j++)
                 {
                     //Das Trennzeichen wird ersetzt
-                    lstKZFs[j] = lstKZFs[j].Replace('ý'.ToString(), "");
+                    lstKZFs[j] = lstKZFs[j].Replace(_chZusatzZeichen.ToString(), "");
 
 
                     List<string> lstKzfValues = new List<string>();
@@ -1358,9 +1358,9 @@ namespace De.Torderel.DALTEVO.Framework.RZ
 
                     while (myChunk.Remaining > 0)
                     {
-                        string strTemp = myChunk.Get('ú');
+                        string strTemp = myChunk.Get(_chSecondSep);
                         //Überprüft, ob der übernommene Chunk das Ende der KZFs enthällt
-                        if (strTemp.Contains('ÿ'))
+                        if (strTemp.Contains(_chThirdSep))
                         {
                             lstKzfValues.Add(strTemp);
                         }
@@ -1397,7 +1397,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
                         string strKZF = "";
 
                         //Der richtige Wert wird mit dem Schlüssel markiert
-                        entry.Value[j] += 'ÿ';
+                        entry.Value[j] += _chThirdSep;
 
                         myChunk = null;
 
@@ -1407,7 +1407,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
 
                         while (myChunk.Remaining > 0)
                         {
-                            strKZFTemp = myChunk.Get('ÿ');
+                            strKZFTemp = myChunk.Get(_chThirdSep);
 
                             //Wenn ein Key gefunden wurde und die Variable "strKZF" leer noch ist, wertet es den gefundenen Key als der richtige Key aus
                             if (dictKZFWithValues.ContainsKey(strKZFTemp) && strKZF == "")
@@ -1601,7 +1601,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
                     string strTemp = myChunk.Get(chFirstSep);
 
                     //Überprüft, ob der übernommene Chunk das KZF/Werte-Trennzeichen enthällt
-                    if (strTemp.Contains('ý'))
+                    if (strTemp.Contains(_chZusatzZeichen))
                     {
                         lstPersons.Add(strTemp);
                     }
@@ -1623,10 +1623,10 @@ namespace De.Torderel.DALTEVO.Framework.RZ
                     //strData wird am Anfang der While-Schleife nicht geändert! Es wird ein Trennzeichen benutzt, der händisch ersetzt wird
                     while (myChunk.Remaining > 0)
                     {
-                        string strTemp = myChunk.Get('ý');
+                        string strTemp = myChunk.Get(_chZusatzZeichen);
 
                         //Überprüft, ob der übernommene Chunk das KZF/Werte-Trennzeichen enthällt
-                        if (strTemp.Contains('ú'))
+                        if (strTemp.Contains(_chSecondSep))
                         {
                             lstKZFs.Add(strTemp);
                         }
@@ -1641,7 +1641,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
                 for (int j = 0; j < lstKZFs.Count; j++)
                 {
                     //Das Trennzeichen wird ersetzt
-                    lstKZFs[j] = lstKZFs[j].Replace('ý'.ToString(), "");
+                    lstKZFs[j] = lstKZFs[j].Replace(_chZusatzZeichen.ToString(), "");
 
 
                     List<string> lstKzfValues = new List<string>();
@@ -1655,9 +1655,9 @@ namespace De.Torderel.DALTEVO.Framework.RZ
 
                     while (myChunk.Remaining > 0)
                     {
-                        string strTemp = myChunk.Get('ú');
+                        string strTemp = myChunk.Get(_chSecondSep);
                         //Überprüft, ob der übernommene Chunk das Ende der KZFs enthällt
-                        if (strTemp.Contains('ÿ'))
+                        if (strTemp.Contains(_chThirdSep))
                         {
                             lstKzfValues.Add(strTemp);
                         }
@@ -1692,7 +1692,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
                         string strKZF = "";
 
                         //Der richtige Wert wird mit dem Schlüssel markiert
-                        entry.Value[j] += 'ÿ';
+                        entry.Value[j] += _chThirdSep;
 
                         myChunk = null;
 
@@ -1702,7 +1702,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
 
                         while (myChunk.Remaining > 0)
                         {
-                            strKZFTemp = myChunk.Get('ÿ');
+                            strKZFTemp = myChunk.Get(_chThirdSep);
 
                             //Wenn ein Key gefunden wurde und die Variable "strKZF" leer noch ist, wertet es den gefundenen Key als der richtige Key aus
                             if (dictKZFWithValues.ContainsKey(strKZFTemp) && strKZF == "")

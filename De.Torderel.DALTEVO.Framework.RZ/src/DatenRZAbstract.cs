@@ -101,7 +101,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
 		/// </summary>
 		public static char MALISep
 		{
-			get { return 'ÿ'; }
+			get { return _chThirdSep; }
 		}
 
 		public ConfigDBNet MyConfig
