@@ -202,10 +202,10 @@ namespace De.Torderel.DALTEVO.Framework.RZ
 		public abstract Result GetData(String strBerater,
 			String[] strMandant,
 			out String strQueryFile,
-			int iAbrechnungsMonat,
-			Boolean bCurrentYear,
 			int iAbrechnungsMonatVon,
 			Boolean bCurrentYearVon,
+			int iAbrechnungsMonatBis,
+			Boolean bCurrentYearBis,
 			Boolean bSubsequentCalculation,
 			Boolean bDeleteResponseFileAfterImport);
 
@@ -216,10 +216,10 @@ namespace De.Torderel.DALTEVO.Framework.RZ
 		public abstract Result GenerateQueryXMLFile(String strBerater,
 			String[] strMandant,
 			out String strQueryFile,
-			int iAbrechnungsMonat,
-			Boolean bCurrentYear,
 			int iAbrechnungsMonatVon,
 			Boolean bCurrentYearVon,
+			int iAbrechnungsMonatBis,
+			Boolean bCurrentYearBis,
 			Boolean bSubsequentCalculation,
 			Boolean bDeleteResponseFileAfterImport);
 
