@@ -2149,7 +2149,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
                     {
                         foreach (XmlNode folder in root)
                         {
-                            int iCount1 = 0;
+                            int iTableIdx = 0;
 
                             foreach (XmlNode order in folder)
                             {
@@ -2160,8 +2160,8 @@ namespace De.Torderel.DALTEVO.Framework.RZ
 
                                 else
                                 {
-                                    order.Attributes["name"].Value = TableNames[iCount1];
-                                    iCount1++;
+                                    order.Attributes["name"].Value = TableNames[iTableIdx];
+                                    iTableIdx++;
                                 }
                             }
                         }
@@ -2171,37 +2171,37 @@ namespace De.Torderel.DALTEVO.Framework.RZ
                 //Wenn mehrere Mandanten im Spiel sind
                 else
                 {
-                    // With several blocks, names get a block suffix. iCount2 counts per root
-                    // element across all its folders, and iCount3 walks through TableNames and
+                    // With several blocks, names get a block suffix. iBlock counts per root
+                    // element across all its folders, and iTableIdx walks through TableNames and
                     // wraps around. Example with TableNames {A, B} and the six orders above: A0,
                     // B0, A1, B1, A2, B2. With TableNames null, each order gets TableName plus its
                     // own running number.
                     foreach (XmlNode root in doc.ChildNodes)
                     {
-                        int iCount2 = 0;
+                        int iBlock = 0;
 
                         foreach (XmlNode folder in root)
                         {
-                            int iCount3 = 0;
+                            int iTableIdx = 0;
                             foreach (XmlNode order in folder)
                             {
                                 if (TableNames == null)
                                 {
-                                    order.Attributes["name"].Value = TableName + iCount2.ToString();
-                                    iCount2++;
+                                    order.Attributes["name"].Value = TableName + iBlock.ToString();
+                                    iBlock++;
                                 }
 
                                 else
                                 {
-                                    order.Attributes["name"].Value = TableNames[iCount3] + iCount2.ToString();
-                                    if (iCount3 == TableNames.Length - 1)
+                                    order.Attributes["name"].Value = TableNames[iTableIdx] + iBlock.ToString();
+                                    if (iTableIdx == TableNames.Length - 1)
                                     {
-                                        iCount3 = 0;
-                                        iCount2++;
+                                        iTableIdx = 0;
+                                        iBlock++;
                                     }
                                     else
                                     {
-                                        iCount3++;
+                                        iTableIdx++;
                                     }
                                 }
                             }
