@@ -2300,7 +2300,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
                 attributeName = "id";
                 // First throws when no folder element carries an id attribute, which ends in the
                 // catch with a failed Result.
-                XAttribute nameAttr = probe.Descendants(tagName).Attributes(attributeName).Select(element => element).First();
+                XAttribute nameAttr = probe.Descendants(tagName).Attributes(attributeName).First();
                 nameAttr.Value = RzFldMgr.CurrentRzFolder.Id.ToString();
 
                 //Makes sure that the correct amount of files per order is correct
@@ -2315,7 +2315,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
                     // responsefilename attribute throws on .Value and fails the check through the
                     // catch. Example: orders A0 and A1 where only A1 has a response file name give
                     // false.
-                    foreach (XAttribute tableAttr in probe.Descendants(tagName).Attributes(attributeName).Select(order => order))
+                    foreach (XAttribute tableAttr in probe.Descendants(tagName).Attributes(attributeName))
                     {
                         if (tableAttr.Value == strTableName && tableAttr.Parent.Attribute("responsefilename").Value == "")
                         {
