@@ -58,13 +58,12 @@ namespace De.Torderel.DALTEVO.Framework.RZ
         {
             byte[] blob_bytes = LasseLesen(fqResponseDBKey, sqlConn);
 
-            Encoding Win1252 = Encoding.GetEncoding("windows-1252");
-            string tempString = Win1252.GetString(blob_bytes);
+            string tempString = _encWin1252.GetString(blob_bytes);
             // The search is a plain case-sensitive text replacement over the whole response, so
             // every occurrence of the token is affected, including occurrences inside field
             // values.
             tempString = tempString.Replace("&x20AC", "€");
-            blob_bytes = Win1252.GetBytes(tempString);
+            blob_bytes = _encWin1252.GetBytes(tempString);
 
             return blob_bytes;
         }
@@ -85,7 +84,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
                                                                                             , sqlConn);
             // A null key is sent as an empty string, so it matches only rows whose orderKey is
             // empty rather than failing on a null parameter.
-            re_cmd.Parameters.AddWithValue("@key", (object)key ?? string.Empty);
+            re_cmd.Parameters.AddWithValue("@key", key ?? string.Empty);
             int bufferSize = 1024;
             Byte[] outbyte = new byte[bufferSize];
             long retval;
@@ -173,7 +172,6 @@ namespace De.Torderel.DALTEVO.Framework.RZ
                                 // This call consumes the header characters from sr, so the reads
                                 // below start right after the header's last delimiter.
                                 DetermineHeader(rzDelim[0], headerDelimFieldCount, sr, out header, out currentIdx);
-                                string[] headerValues = header.Split(new char[] { rzDelim[0] });
                             }
 
                         List<string> record = new List<string>();
@@ -444,7 +442,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
                             {
                                 if (rzF.DecimalPlace.Value != 0)
                                 {
-                                    tmpVal /= (decimal)(Math.Pow(10, (double)(rzF.DecimalPlace.Value)));
+                                    tmpVal /= (decimal)Math.Pow(10, rzF.DecimalPlace.Value);
                                 }
                             }
                             dataRow[i] = tmpVal;
@@ -521,7 +519,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
                             {
                                 if (rzF.DecimalPlace.Value != 0)
                                 {
-                                    tmpVal /= (decimal)(Math.Pow(10, (double)(rzF.DecimalPlace.Value)));
+                                    tmpVal /= (decimal)Math.Pow(10, rzF.DecimalPlace.Value);
                                 }
                             }
                             dataRow[i] = tmpVal;
