@@ -290,7 +290,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
         private static void DetermineHeader(char rzDelim, int headerDelimFieldCount, StreamReader sr, out string header, out int currentIdx)
         {
             char[] cRead = new char[1];
-            int haederDelimCount = 0;
+            int headerDelimCount = 0;
             header = string.Empty;
             currentIdx = 0;
 
@@ -301,10 +301,10 @@ namespace De.Torderel.DALTEVO.Framework.RZ
                 currentIdx += 1;
                 if (cRead[0] == rzDelim)
                 {
-                    haederDelimCount += 1;
+                    headerDelimCount += 1;
                 }
 
-                if (haederDelimCount >= headerDelimFieldCount)
+                if (headerDelimCount >= headerDelimFieldCount)
                 {
                     break;
                 }
@@ -583,7 +583,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
                 currentPos = offSet;
 
                 char[] cRead = new char[1];
-                int haederDelimCount = 0;
+                int delimCount = 0;
 
                 string chunk = string.Empty;
                 while (sr.Peek() >= 0)
@@ -593,7 +593,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
                     currentPos += 1;
                     if (cRead[0] == rzDelim)
                     {
-                        haederDelimCount += 1;
+                        delimCount += 1;
 
                         //remove the delim from chunk
                         chunk = chunk.Replace(rzDelim.ToString(), string.Empty);
@@ -604,7 +604,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
                         chunk = string.Empty;
                     }
 
-                    if (haederDelimCount >= untilDelimCount)
+                    if (delimCount >= untilDelimCount)
                     {
                         break;
                     }
