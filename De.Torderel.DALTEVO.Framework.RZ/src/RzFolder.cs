@@ -109,8 +109,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
      
                 // The as cast turns any other allowed type, such as a List<string>, into null, and
                 // a failed read already yields null, so callers get null in both cases.
-                Dictionary<string, string> dicInfos = DeserializeCustomProperties(ccFolder.GetCustomData()) as Dictionary<string, string>;
-                return dicInfos;
+                return DeserializeCustomProperties(ccFolder.GetCustomData()) as Dictionary<string, string>;
 
 
             }
@@ -191,8 +190,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ
         /// </summary>
         public void DumpEachCharacter(string text)
         {
-            char[] carr = text.ToCharArray();
-            foreach (char c in carr)
+            foreach (char c in text)
             {
                 Console.WriteLine(string.Format("{0} : {1}", c, Convert.ToInt32(c)));
             } // foreach

@@ -36,8 +36,7 @@ namespace De.Torderel.DALTEVO.Framework.RZ.QueryXml {
         // that declares a default namespace.
         IEnumerable<XAttribute> listXmlns=from e in _xmlDoc.Root.Attributes("xmlns") select e;
         HelperRoutines.ThrowExOnUnmatchedCondition(listXmlns.Count()==1, "genau ein xmlns - Namespace Attribute erwartet in " + fqFilename);
-        string str=listXmlns.ElementAt(0).Value;
-        _xmlNamespace=XNamespace.Get(str);
+        _xmlNamespace=XNamespace.Get(listXmlns.ElementAt(0).Value);
       }
       catch(Exception ex) {
         // Any exception is turned into a failed Result carrying its message, whether from a
