@@ -414,16 +414,16 @@ namespace De.Torderel.DALTEVO.Framework.RZ.QueryXml
 
                 // Counts the levels where ShowInExplorer is false; the field qualifies only when
                 // there are none, which is also the case when no levels were filled in at all.
-                int explorerTestPossible = 0;
+                int hiddenLevelCount = 0;
                 foreach (KeyValuePair<int, bool> kvp in levelToShowInExplorer)
                 {
                     if (kvp.Value == false)
                     {
-                        explorerTestPossible ++;
+                        hiddenLevelCount ++;
                     }
                     LoggingService.Log(LogLevelEnum.Debug, "NodelLevel : " + kvp.Key.ToString() + kvp.Value.ToString());    
                 }
-                if (explorerTestPossible == 0)
+                if (hiddenLevelCount == 0)
                 {
                     // A field id found under several qualifying nodes is added once per node.
                     meta_field_ids_in_kzf_show_in_explorer.Add(xElem.Element(this._dfm.XmlNamespace + "FieldId").Value);
